@@ -5,18 +5,13 @@ using System.Reflection;
 using System.Diagnostics;
 using System.Threading;
 
-using Caltetix_Lib.Initialization;
-using GK_Lib.Utility;
 using GK_Lib.Dialogs;
-using GK_Lib.Dialogs.Update;
 
-using Caltetix_Lib.Loading;
 using Caltetix_Lib.Workspace.Manager;
 using Caltetix_Lib.Workspace.Configuration;
 
 using NLog;
 
-using GK_604_IRA.Request;
 
 namespace GK_604_IRA
 {

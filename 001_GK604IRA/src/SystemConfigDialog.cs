@@ -5,7 +5,6 @@ using GK_Lib;
 using Caltetix_Lib.Workspace.Manager;
 using Caltetix_Lib.Workspace.AppPrefs;
 using System.Media;
-using Caltetix_Lib.Workspace.Settings;
 using GK_Lib.Dialogs;
 using GK_Lib.Resources;
 

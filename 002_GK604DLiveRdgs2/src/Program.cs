@@ -1,7 +1,6 @@
 using GK_604D_LiveRdgs2.View;
 using NLog;
 using System;
-using Workspace;
 using Diagnostics = System.Diagnostics;
 using Windows = System.Windows.Forms;
 using IO = System.IO;

@@ -6,15 +6,7 @@ using Microsoft.WindowsCE.Forms;
 using System.Collections.Generic;
 
 using GK_Lib.Dialogs;
-using GK_Lib.Utility;
-using GK_Lib.Tables;
 using GK_Lib.Settings;
-using GK_Lib.Actions;
-using GK_Lib.CommunicationLayers;
-using GK_Lib.Commands;
-using GK_Lib.Commands.DxCommands;
-using GK_Lib.Commands.DxCommands.Controllers;
-using GK_Lib.Scripting;
 using Caltetix_Lib.Workspace.Manager;
 using Caltetix_Lib.Workspace.Configuration;
 

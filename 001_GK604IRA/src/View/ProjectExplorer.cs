@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Data;
 using Caltetix_Lib.Workspace.Configuration;
 using Caltetix_Lib.Workspace.Manager;
-using Caltetix_Lib.Log;
 using GK_604_IRA.Configuration;
 using System.Xml.XPath;
 using System.Xml.Schema;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using GK_Lib.Settings;
-using Caltetix_Lib.Perferences;
 using Caltetix_Lib.Workspace.Configuration;
 using Caltetix_Lib.Workspace.Models;
 using Caltetix_Lib.Workspace.Conversions;

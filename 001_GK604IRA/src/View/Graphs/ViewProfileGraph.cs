@@ -6,10 +6,7 @@ using System.Windows.Forms;
 using Mooseworks.GI;
 
 using GK_Lib.Dialogs;
-using GK_Lib.Utility;
 using GK_Lib.Settings;
-using GK_Lib.Tables;
-using GK_604_IRA.Extensions;
 using GK_604_IRA.View.Tables;
 
 namespace GK_604_IRA.View.Graphs

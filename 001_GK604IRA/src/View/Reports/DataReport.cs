@@ -3,7 +3,6 @@ using System.Text;
 using CSV_reader.Csv;
 using GK_604_IRA.View.Tables;
 using GK_Lib.utils;
-using Workspace;
 
 
 namespace GK_604_IRA.View.Reports

@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using System.IO;
 using GK_604_IRA.View.Tables;
-using GK_604_IRA.View.Graphics;
 
 namespace GK_604_IRA.View.Reports
 {

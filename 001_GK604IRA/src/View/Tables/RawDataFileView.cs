@@ -4,9 +4,6 @@ using System.IO;
 using System.Drawing;
 using System.Data;
 using GK_Lib;
-using OpenFileReader;
-using Caltetix_Lib.FileParsers;
-using Caltetix_Lib.Windows;
 using GK_604_IRA.Settings;
 using GK_604_IRA.View.Reports;
 

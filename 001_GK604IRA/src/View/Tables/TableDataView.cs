@@ -3,9 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using CSV_reader.Csv;
 using GK_Lib.utils;
-using GK_Lib.ui;
 using GK_Lib;
-using Workspace;
 
 namespace GK_604_IRA.View.Tables
 {
