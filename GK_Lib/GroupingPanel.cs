@@ -78,7 +78,7 @@ namespace GK_Lib
             Controls.Add(label);
             Controls.Add(value);
 
-            label.Height = value.Height;
+            label.Height = Math.Max(value.Height, label.PreferredHeight);
             AccumulatedHite = value.Bottom + InterPad;
             PrevCtrl = value;
         }

@@ -135,7 +135,7 @@ namespace GK_604_IRA
 
         /// <summary>
         /// Builds the explorer title and tree below the logo. A missing workspace or probe library
-        /// first forces the user to pick one; the splash thread is stopped before so the dialog is
+        /// first forces the user to pick one; the splash is closed before so the dialog is
         /// not hidden behind it.
         /// </summary>
         private void CreateProjectExplorer(WorkspaceConfig config)
@@ -151,7 +151,7 @@ namespace GK_604_IRA
             lblExpTitle.Visible = true;
             lblExpTitle.Left = this.ScaleX(5);
             lblExpTitle.Top = this.pictureBox2.Bottom + this._pad;
-            lblExpTitle.ForeColor = System.Drawing.Color.FromArgb(103375);
+            lblExpTitle.ForeColor = System.Drawing.Color.FromArgb(255, System.Drawing.Color.FromArgb(103375));
             lblExpTitle.Height = this.ScaleY(15);
             lblExpTitle.Width = this.pictureBox2.Width;
             this._explorerTitle = lblExpTitle;
@@ -162,7 +162,7 @@ namespace GK_604_IRA
             prbLib = Program.Instance.WorkspaceMgr.CurrentProbLib;
             if (null == config)
             {
-                if (null != Program.Instance.SplashThread) Program.Instance.SplashThread.Abort();
+                if (null != Program.Instance.SplashThread) Splash.CloseSplash();
                 if (!Program.Instance.ShowWorkspaceSelection(false))
                 {
                     MessageBox.Show("Problems loading Workspace!", "Invalid Workspace",
@@ -178,7 +178,7 @@ namespace GK_604_IRA
             }
             if (null == prbLib)
             {
-                if (null != Program.Instance.SplashThread) Program.Instance.SplashThread.Abort();
+                if (null != Program.Instance.SplashThread) Splash.CloseSplash();
                 if (!Program.Instance.ShowProbeLibSelection(false))
                 {
                     MessageBox.Show("Problems loading Probe Library!", "Invalid Probe Library",
@@ -359,10 +359,10 @@ namespace GK_604_IRA
 
 
             lblPrb.Location = new System.Drawing.Point(this.ScaleX(5), (this._projectExplorer.Bottom + (this._pad / 2)));
-            lblPrb.ForeColor = System.Drawing.Color.FromArgb(103375);
+            lblPrb.ForeColor = System.Drawing.Color.FromArgb(255, System.Drawing.Color.FromArgb(103375));
 
             lblHole.Location = new System.Drawing.Point(this.Width / 2, lblPrb.Top);
-            lblHole.ForeColor = System.Drawing.Color.FromArgb(103375);
+            lblHole.ForeColor = System.Drawing.Color.FromArgb(255, System.Drawing.Color.FromArgb(103375));
 
             this.Controls.Add(this._currentPrbName);
             this.Controls.Add(this._currentHoleName);
@@ -411,7 +411,7 @@ namespace GK_604_IRA
             lblStatus.Location = new System.Drawing.Point(this.ScaleX(5), lblPrb.Bottom);
             lblStatus.Height = this.ScaleY(15);
             lblStatus.Width = (int)(this.CreateGraphics().MeasureString(lblStatus.Text, this.Font).Width);
-            lblStatus.ForeColor = System.Drawing.Color.FromArgb(103375);
+            lblStatus.ForeColor = System.Drawing.Color.FromArgb(255, System.Drawing.Color.FromArgb(103375));
 
 
             this._currentStatus.Text = "Connecting.";
@@ -708,8 +708,8 @@ namespace GK_604_IRA
 
         private void Form1_Load(object sender, System.EventArgs e)
         {
-            // The splash thread is stopped once the form has loaded.
-            if (null != Program.Instance.SplashThread) Program.Instance.SplashThread.Abort();
+            // The splash is closed once the form has loaded.
+            if (null != Program.Instance.SplashThread) Splash.CloseSplash();
         }
 
         private void menuAppAbout_Click(object sender, EventArgs e)

@@ -31,9 +31,9 @@ namespace GK_604_IRA
                     _workspaceLoaded = true;
                 else
                 {
-                    // The splash thread is aborted before any dialog so the splash does not cover
+                    // The splash is closed before any dialog so the splash does not cover
                     // the selection dialog; each branch that shows a dialog does this first.
-                    _splashThread.Abort();
+                    Splash.CloseSplash();
                     _workspaceLoaded = ShowProbeLibSelection(true);
                 }
             }
@@ -43,7 +43,7 @@ namespace GK_604_IRA
                 {
                     if (null == WorkspaceMgr)
                     {
-                        _splashThread.Abort();
+                        Splash.CloseSplash();
                         _workspaceLoaded = ShowWorkspaceSelection(true);
                     }
                     else
@@ -58,7 +58,7 @@ namespace GK_604_IRA
                         }
                         else
                         {
-                            _splashThread.Abort();
+                            Splash.CloseSplash();
                             _workspaceLoaded = ShowWorkspaceSelection(true);
                         }
                         // This check runs even after a workspace was just chosen or set, so a
@@ -66,7 +66,7 @@ namespace GK_604_IRA
                         // result, so cancelling here leaves the load marked failed.
                         if (WorkspaceMgr.ProbeLibrarys == null || WorkspaceMgr.ProbeLibrarys.Count == 0)
                         {
-                            _splashThread.Abort();
+                            Splash.CloseSplash();
                             _workspaceLoaded = ShowProbeLibSelection(true);
                         }
                     }
@@ -162,7 +162,7 @@ namespace GK_604_IRA
         {
             _program = new Program();
             _program._splashThread = new Thread(new ThreadStart(Splash.CreateSplash));
-            _program._splashThread.Start();
+            Splash.ShowSplash();
 
             // Load all the configuration data
             _program.LoadConfigurations();

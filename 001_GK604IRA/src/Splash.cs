@@ -70,6 +70,25 @@ namespace GK_604_IRA
 			_me.Dispose();
 		}
 
+		/// <summary>
+		/// Shows the splash without blocking, on the calling thread. Under Mono, text drawn from two
+		/// threads at once can crash the program, so the splash does not get a thread of its own.
+		/// </summary>
+		public static void ShowSplash()
+		{
+			_me = new Splash();
+			_me.Show();
+			_me.Refresh();
+		}
+
+		/// <summary>
+		/// Closes the splash shown by ShowSplash, if it is still open.
+		/// </summary>
+		public static void CloseSplash()
+		{
+			if (_me != null && !_me.IsDisposed) _me.Close();
+		}
+
 		public static void StopProgress()
 		{
 			// Only halts the progress bar. The splash stays open.

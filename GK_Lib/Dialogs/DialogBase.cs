@@ -29,6 +29,23 @@ namespace GK_Lib.Dialogs
             StartPosition = FormStartPosition.CenterScreen;
         }
 
+        /// <summary>
+        /// On the handheld a dialog filled the screen and its Width was its client area; the
+        /// desktop window keeps that meaning, without its borders and title bar.
+        /// </summary>
+        public new int Width
+        {
+            get { return ClientSize.Width; }
+            set { ClientSize = new Size(value, ClientSize.Height); }
+        }
+
+        /// <summary>The client height, as Width.</summary>
+        public new int Height
+        {
+            get { return ClientSize.Height; }
+            set { ClientSize = new Size(ClientSize.Width, value); }
+        }
+
         public int ScaleX(int designPixels)
         {
             return (int)(designPixels * _dpiX / 96F);

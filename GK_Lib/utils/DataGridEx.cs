@@ -139,6 +139,8 @@ namespace GK_Lib.utils
             if (e.Button == MouseButtons.Left && hit.Type == HitTestType.Cell && CellSelected != null)
             {
                 CellSelected(this, new SelectionEventArgs(hit.Row, hit.Column, this[hit.Row, hit.Column]));
+                // The handler may change cells; Mono repaints only part of a changed row.
+                Invalidate();
             }
         }
 

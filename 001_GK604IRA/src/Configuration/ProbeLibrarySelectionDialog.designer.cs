@@ -360,7 +360,7 @@ namespace GK_604_IRA.Configuration
 			this.idField.Text = Program.SharedProbeLibFolder  + this._probeLibName;
 			this.lbWorkspace.Width  = this.Width;
 			this.idField.Top = this.lbWorkspace.Bottom + this.ScaleY(5);
-			this.idField.Left = this.Left + this.ScaleX(20);
+			this.idField.Left = this.ScaleX(20);
 
 			this._browseButton = new Button();
 			this._browseButton.Text = "...";

@@ -110,7 +110,7 @@ namespace GK_604_IRA.Settings.Hole
 			//Hole units
 			_units.Items.Add("feet");
 			_units.Items.Add("meters");
-			_units.Text = (_hole == null) ? "" : _hole.InputUnits.ToString();
+			_units.Text = (_hole == null) ? "" : UnitType.GetName(_hole.InputUnits);
 			// Wired only after the units text is filled in, so loading an existing hole does not
 			// overwrite its Increment.
 			_units.TextChanged += new EventHandler(_units_TextChanged);

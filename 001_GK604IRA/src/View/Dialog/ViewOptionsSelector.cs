@@ -190,9 +190,8 @@ namespace GK_604_IRA.View.Dialog
 			menuSaveReport.Enabled			= true;
 			txbFile1.Text					= file;
 
-			// The next picker opens in this file's folder. The path must contain a backslash;
-			// LastIndexOf returning -1 would make Substring throw.
-			_initDir						= file.Substring(0,file.LastIndexOf('\\'));
+			// The next picker opens in this file's folder.
+			_initDir						= System.IO.Path.GetDirectoryName(file);
 
 			return true;
 		}
