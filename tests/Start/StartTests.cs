@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Caltetix_Lib.Workspace.AppPrefs;
+using Caltetix_Lib.Workspace.Configuration;
+using Caltetix_Lib.Workspace.Manager;
+using GK_604_IRA;
+using Xunit;
+
+namespace Tests.Start
+{
+    /// <summary>
+    /// The start job: Program creates the configuration on an empty application data folder, the
+    /// first-run choices are saved on exit, and the next start loads them without asking.
+    /// </summary>
+    public class StartTests : IDisposable
+    {
+        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+        private readonly string _appData;
+
+        public StartTests()
+        {
+            _appData = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(_appData);
+            typeof(Program).GetField("_commonAppDataFolder", Private).SetValue(null, _appData);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_appData, true);
+        }
+
+        private static Program NewProgram()
+        {
+            Program program = (Program)Activator.CreateInstance(typeof(Program), true);
+            typeof(Program).GetField("_program", Private).SetValue(null, program);
+            return program;
+        }
+
+        private static bool LoadWorkspaceConfiguration(Program program)
+        {
+            return (bool)typeof(Program).GetMethod("loadWorkspaceConfiguration", Private).Invoke(program, null);
+        }
+
+        [Fact]
+        public void FirstRunChoicesAreSavedOnExitAndLoadedAtTheNextStart()
+        {
+            Program first = NewProgram();
+            Assert.False(LoadWorkspaceConfiguration(first));
+            Assert.True(File.Exists(_appData + "Config.xml"));
+            Assert.True(File.Exists(_appData + "Conversions.xml"));
+
+            // What the first-run workspace and probe library dialogs leave behind.
+            WorkspaceManager mgr = first.WorkspaceMgr;
+            string wsFolder = Program.SharedWorkspacesFolder + "Site A";
+            WorkspaceConfig ws = new WorkspaceConfig("", "Site A", "", wsFolder, true);
+            ws.saveAsNewConfiguration(wsFolder);
+            mgr.AddWorkspace(ws);
+            mgr.SetCurrentWorkspace("Site A");
+            string libFolder = Program.SharedProbeLibFolder + "Lib 1";
+            ProbeLibConfig lib = new ProbeLibConfig("", "Lib 1", "", libFolder, true);
+            lib.saveAsNewConfiguration(libFolder);
+            mgr.AddProbeLib(lib);
+            mgr.CurrentProbLib = lib;
+            mgr.Preferences.LastHoleId = "H1234";
+            first.ExitApplication();
+
+            Program second = NewProgram();
+            second.LoadConfigurations();
+            Assert.True(second.WorkspaceLoaded);
+            Assert.NotSame(mgr, second.WorkspaceMgr);
+            Assert.Same(second.WorkspaceMgr, WorkspaceManager.getInstance());
+            Assert.Equal("Site A", second.WorkspaceMgr.CurrentWorkspace.Name);
+            Assert.Equal("Lib 1", second.WorkspaceMgr.CurrentProbLib.Name);
+            Assert.Equal("H1234", second.WorkspaceMgr.Preferences.LastHoleId);
+        }
+
+        [Fact]
+        public void AMissingConfigurationLoadsAsNothing()
+        {
+            Assert.Null(WorkspaceManager.initializeConfiguration(_appData + "Config.xml", _appData + "Conversions.xml"));
+        }
+
+        [Fact]
+        public void PreferencesKeepDefaultsUntilSetAndAreReadBackFromConfigXml()
+        {
+            WorkspaceManager mgr = WorkspaceManager.createNewConfiguration(_appData + "Config.xml", _appData + "Conversions.xml");
+            Assert.Equal("", mgr.Preferences.LastComPort);
+            Assert.Equal("Newest first", mgr.Preferences.GetPreference("exportPath", "Newest first"));
+
+            mgr.Preferences.LastComPort = "/tmp/remote-module";
+            mgr.Preferences.SetPreference("StableFilter", "9");
+            mgr.SavePreferences();
+
+            Preferences reread = WorkspaceManager.GetPreferences(_appData, "Config.xml");
+            Assert.Equal("/tmp/remote-module", reread.LastComPort);
+            Assert.Equal("9", reread.GetPreference("StableFilter", "7"));
+        }
+    }
+}
