@@ -43,12 +43,6 @@ namespace GK_Lib.Connections
             _comPort = comPort;
         }
 
-        /// <summary>As the HoleConfig overload, for callers that hold a probe instead of a hole.</summary>
-        public RemoteModuleConnection(string probePath, ProbeConfig probe, string comPort, bool b)
-        {
-            _comPort = comPort;
-        }
-
         public ProbeStatus RM_Status
         {
             get { return _status; }

@@ -50,20 +50,12 @@ namespace GK_Lib.Serial
         }
 
         /// <summary>
-        /// Writes text and waits up to timeout ms for the next line; null when none came or the device
-        /// has gone (the write times out).
+        /// Writes text and waits up to timeout ms for the next line; null when none came.
         /// </summary>
         public string Query(string text, int timeout)
         {
             _lineArrived.Reset();
-            try
-            {
-                _port.Write(text);
-            }
-            catch (TimeoutException)
-            {
-                return null;
-            }
+            _port.Write(text);
             return _lineArrived.WaitOne(timeout) ? _lastLine : null;
         }
 

@@ -26,11 +26,12 @@ namespace GK_604_IRA.View.Utils
             _output.Multiline = true;
             _output.ReadOnly = true;
             _output.ScrollBars = ScrollBars.Vertical;
-            _output.SetBounds(0, 0, ClientSize.Width, ClientSize.Height - ScaleY(24));
-            _input.SetBounds(0, _output.Bottom + ScaleY(2), ClientSize.Width, ScaleY(20));
+            _output.Dock = DockStyle.Fill;
+            _input.Dock = DockStyle.Bottom;
             _input.KeyDown += new KeyEventHandler(_input_KeyDown);
             Controls.Add(_output);
             Controls.Add(_input);
+            ActiveControl = _input;
             _menuClose.Text = "Close";
             _menuClose.Click += new EventHandler(menuCancel_Click);
             mainMenu1.MenuItems.Add(_menuClose);
@@ -42,7 +43,7 @@ namespace GK_604_IRA.View.Utils
             catch (Exception ex)
             {
                 Program.Log.Debug("Terminal window cannot open " + comPort + ": " + ex.Message);
-                MessageBox.Show("Cannot open port " + comPort + ": " + ex.Message, "Terminal Window");
+                MessageBox.Show("Cannot open port " + comPort + "\n" + ex.Message, "Terminal Window");
             }
         }
 
