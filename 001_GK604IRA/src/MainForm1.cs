@@ -225,7 +225,7 @@ namespace GK_604_IRA
                         wsPropDlg.ShowDialog();
                         if (((WorkspaceConfig)currentNode.Tag).Name != modifiedItem)
                         {
-                            currentNode.Text = ((WorkspaceConfig)currentNode.Tag).Name;
+                            currentNode.Text = "Workspace: " + ((WorkspaceConfig)currentNode.Tag).Name;
                         }
                     }
                     break;
@@ -237,7 +237,7 @@ namespace GK_604_IRA
                         projPropDlg.ShowDialog();
                         if (((ProjectConfig)currentNode.Tag).Name != modifiedItem)
                         {
-                            currentNode.Text = ((ProjectConfig)currentNode.Tag).Name;
+                            currentNode.Text = "Project: " + ((ProjectConfig)currentNode.Tag).Name;
                         }
                     }
                     break;
@@ -308,7 +308,7 @@ namespace GK_604_IRA
                         prbLibPropDlg.ShowDialog();
                         if (((ProbeLibConfig)currentNode.Tag).Name != modifiedItem)
                         {
-                            currentNode.Text = ((ProbeLibConfig)currentNode.Tag).Name;
+                            currentNode.Text = "Probe Library: " + ((ProbeLibConfig)currentNode.Tag).Name;
                         }
                     }
                     break;
@@ -658,14 +658,14 @@ namespace GK_604_IRA
                 // remaining segment. Example: "\WS\P01\H07\" gives "\WS\P01\H07", then "\WS\P01",
                 // then "P01". GetProject is then expected to find that id; a null project would
                 // fail on FindHole.
-                string artifact = this.CurrentHole.FullPath.EndsWith("\\") ?
+                string artifact = this.CurrentHole.FullPath.EndsWith(Path.DirectorySeparatorChar.ToString()) ?
                                 this.CurrentHole.FullPath.Substring(0, this.CurrentHole.FullPath.Length - 1) :
                                 this.CurrentHole.FullPath;   //Dump trailing slash...
 
-                int lastSlash = artifact.LastIndexOf('\\');
+                int lastSlash = artifact.LastIndexOf(Path.DirectorySeparatorChar);
                 artifact = artifact.Substring(0, lastSlash);
 
-                lastSlash = artifact.LastIndexOf('\\');
+                lastSlash = artifact.LastIndexOf(Path.DirectorySeparatorChar);
                 artifact = artifact.Substring(lastSlash + 1);
                 Program.Log.Debug("Project ID: " + artifact);
 
@@ -851,7 +851,7 @@ namespace GK_604_IRA
                 // file and this program's version. Paths are quoted because they may contain
                 // spaces; the version is not quoted.
                 string args = String.Format("\"{0}\" \"{1}\" \"{2}\" {3}", strCmdArg, this._currentHole.FullPath, cfg, strVer);
-                System.Diagnostics.Process.Start(strAppFilename + "\\SELSAVIO-604D_LiveRdgs2.exe", args);
+                System.Diagnostics.Process.Start(Path.Combine(strAppFilename, "SELSAVIO-604D_LiveRdgs2.exe"), args);
                 // Set after launch so the next Activated event knows to reload state written by
                 // the other program.
                 this._inLiveReadings = true;
@@ -913,6 +913,7 @@ namespace GK_604_IRA
             if (this._projectExplorer.SelectedNode.Tag.GetType() != typeof(ProjectConfig))
             {
                 prjId = SelectNewProject(true, "Select the project (or enter a new name) where the new datalogger will be imported to:");
+                if ("" == prjId) return;
 
                 bool isNew = true;
                 foreach (ProjectConfig p in this._projectExplorer.CurrentWorkspaceConfig.getProjects())
@@ -1207,13 +1208,13 @@ namespace GK_604_IRA
                 {
                     holeId = this._currentHole.Id;
                     // Project id is taken from the hole's folder path: drop the trailing
-                    // character, split on '\', take the second-to-last segment. Example:
+                    // character, split on '\' or '/', take the second-to-last segment. Example:
                     // "\WS\P01\H07\" becomes "\WS\P01\H07", splits to [..,"P01","H07"], giving
                     // "P01". This relies on the hole folder sitting directly inside its project
                     // folder and on FullPath ending in one separator.
                     int n = this._currentHole.FullPath.Length - 1;
                     projId = this._currentHole.FullPath.Substring(0, n);
-                    string[] arrString = projId.Split(new char[] { '\\' });
+                    string[] arrString = projId.Split(new char[] { '\\', '/' });
                     projId = arrString[arrString.Length - 2];
                 }
             }
@@ -1222,7 +1223,7 @@ namespace GK_604_IRA
                 holeId = this._projectExplorer.CurrentHoleConfig.Id;
                 int n = this._projectExplorer.CurrentHoleConfig.FullPath.Length - 1;
                 projId = this._projectExplorer.CurrentHoleConfig.FullPath.Substring(0, n);
-                string[] arrString = projId.Split(new char[] { '\\' });
+                string[] arrString = projId.Split(new char[] { '\\', '/' });
                 projId = arrString[arrString.Length - 2];
 
             }
@@ -1236,6 +1237,7 @@ namespace GK_604_IRA
 
             ImportExport impExp = new ImportExport(Program.Instance.WorkspaceMgr, projId, exportPath);
             impExp.ExportHoleConfig(holeId);
+            MessageBox.Show(impExp.ErrorMessage, "Hole Export");
 
         }
 
@@ -1272,6 +1274,7 @@ namespace GK_604_IRA
 
             ImportExport impExp = new ImportExport(Program.Instance.WorkspaceMgr, "", exportPath);
             impExp.ExportProbe(probeId);
+            MessageBox.Show(impExp.ErrorMessage, "Probe Export");
         }
 
         private void menuFileExportProbeLib_Click(object sender, EventArgs e)
@@ -1296,6 +1299,7 @@ namespace GK_604_IRA
 
             ImportExport impExp = new ImportExport(Program.Instance.WorkspaceMgr, "", exportPath);
             impExp.ExportProbeLibrary(Program.SharedProbeLibFolder);
+            MessageBox.Show(impExp.ErrorMessage, "Probe Library Export");
         }
 
         private void menuFileExportProject_Click(object sender, EventArgs e)
@@ -1318,7 +1322,7 @@ namespace GK_604_IRA
                 else
                 {
                     projId = this._currentHole.FullPath.Substring(0, this._currentHole.FullPath.Length - 1);
-                    string[] t = projId.Split(new char[] { '\\' });
+                    string[] t = projId.Split(new char[] { '\\', '/' });
                     projId = t[t.Length -2];
                 }
             }
@@ -1335,6 +1339,7 @@ namespace GK_604_IRA
 
             ImportExport impExp = new ImportExport(Program.Instance.WorkspaceMgr, projId, exportPath);
             impExp.ExportProject();
+            MessageBox.Show(impExp.ErrorMessage, "Project Export");
 
         }
 

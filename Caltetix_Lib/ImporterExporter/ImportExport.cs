@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 using Caltetix_Lib.Workspace.Configuration;
 using Caltetix_Lib.Workspace.Manager;
@@ -9,7 +10,8 @@ namespace Caltetix_Lib.ImporterExporter
 {
     /// <summary>
     /// Exports a hole (.lvhe), project with its holes (.lvpe), probe (.gkpe) or probe library with
-    /// its probes (.gple) as XML, and imports such files as new elements (new ids and folders).
+    /// its probes (.gple) as XML, and imports such files as new elements in new folders (new ids,
+    /// except that a probe keeps its id where the library has no probe with it).
     /// A file's root is named by the element's ConfigurationType and holds the element's values;
     /// the children follow as nested elements of their own kind.
     /// </summary>
@@ -50,7 +52,8 @@ namespace Caltetix_Lib.ImporterExporter
             return Run(() =>
             {
                 ProbeLibConfig library = Need(_mgr.CurrentProbLib, "the current probe library");
-                probe = Copy(new ProbeConfig(ProbeConfig.generateNewId()), Read(ConfigurationType.PROBE));
+                XElement xml = Read(ConfigurationType.PROBE);
+                probe = Copy(new ProbeConfig(ProbeId(library, xml)), xml);
                 if (library.GetProbeId(probe.Name) != "") throw new CaltetixConfigurationException(
                     "Probe library \"" + library.Name + "\" already has a probe named \"" + probe.Name + "\".");
                 library.AddProbe(probe);
@@ -91,7 +94,7 @@ namespace Caltetix_Lib.ImporterExporter
                 library.saveAsNewConfiguration(folder);
                 foreach (XElement probe in xml.Elements(ConfigurationType.PROBE.ToString()))
                 {
-                    library.AddProbe(Copy(new ProbeConfig(ProbeConfig.generateNewId()), probe));
+                    library.AddProbe(Copy(new ProbeConfig(ProbeId(library, probe)), probe));
                 }
                 _mgr.AddProbeLib(library);
                 if (makeCurrent) _mgr.CurrentProbLib = library;
@@ -179,11 +182,25 @@ namespace Caltetix_Lib.ImporterExporter
             return element;
         }
 
-        /// <summary>The import file's root; it must be of the kind asked for.</summary>
+        /// <summary>The exported probe's Id, so that holes naming it find it; a new one if library has it already.</summary>
+        private static string ProbeId(ProbeLibConfig library, XElement probe)
+        {
+            string id = (string)probe.Element(nameof(BaseConfigObject.Id));
+            return library.ContainsProbe(id) ? ProbeConfig.generateNewId() : id;
+        }
+
+        /// <summary>The import file's root; it must be XML of the kind asked for.</summary>
         private XElement Read(ConfigurationType kind)
         {
-            XElement root = XElement.Load(_path);
-            if (root.Name.LocalName != kind.ToString()) throw new CaltetixConfigurationException(
+            XElement root = null;
+            try
+            {
+                root = XElement.Load(_path);
+            }
+            catch (XmlException)
+            {
+            }
+            if (root == null || root.Name.LocalName != kind.ToString()) throw new CaltetixConfigurationException(
                 "\"" + _path + "\" is not a " + kind.ToString().ToLower().Replace('_', ' ') + " export file.");
             return root;
         }

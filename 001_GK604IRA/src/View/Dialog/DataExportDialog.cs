@@ -30,15 +30,7 @@ namespace GK_604_IRA.View.Dialog
 
         private void menuExport_Click(object sender, EventArgs e)
         {
-            List<FileInfo> selected = new List<FileInfo>();
-            for (int i = 0; i < _dataTab.Rows.Count; i++)
-            {
-                if ("Yes" == ((string)_dataTab.Rows[i][1]).Trim())
-                {
-                    selected.Add(_fileInfo[i]);
-                }
-            }
-            if (selected.Count == 0)
+            if (Selected().Count == 0)
             {
                 MessageBox.Show("No data files selected to export. Please select at least one.", "Data Export",
                     MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
@@ -56,14 +48,35 @@ namespace GK_604_IRA.View.Dialog
             {
                 return;
             }
+            MessageBox.Show(Export(folder), "Data Export");
+            DialogResult = DialogResult.OK;
+            Close();
+        }
+
+        /// <summary>The files whose row is marked "Yes".</summary>
+        private List<FileInfo> Selected()
+        {
+            List<FileInfo> selected = new List<FileInfo>();
+            for (int i = 0; i < _dataTab.Rows.Count; i++)
+            {
+                if ("Yes" == ((string)_dataTab.Rows[i][1]).Trim())
+                {
+                    selected.Add(_fileInfo[i]);
+                }
+            }
+            return selected;
+        }
+
+        /// <summary>Copies the selected files into folder, which becomes ExportPath; returns the summary.</summary>
+        private string Export(string folder)
+        {
+            List<FileInfo> selected = Selected();
             foreach (FileInfo file in selected)
             {
                 file.CopyTo(Path.Combine(folder, file.Name), true);
             }
             ExportPath = folder;
-            MessageBox.Show("Exported " + selected.Count + " data file(s) to \"" + folder + "\".", "Data Export");
-            DialogResult = DialogResult.OK;
-            Close();
+            return "Exported " + selected.Count + " data file(s) to \"" + folder + "\".";
         }
     }
 }

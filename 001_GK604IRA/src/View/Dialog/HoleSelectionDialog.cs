@@ -139,7 +139,7 @@ namespace GK_604_IRA.View.Dialog
             line2.Height = ScaleY(42);
 
             lblProjectNames.Text = "Hole names:";
-            lblProjectNames.Height = ScaleY(12);
+            lblProjectNames.Height = ScaleY(16);
 
             if (null != projectNameCB)
             {

@@ -162,7 +162,7 @@ namespace GK_604_IRA.View.Dialog
             this.lblProjectNames = new System.Windows.Forms.Label();
             this.Controls.Add(lblProjectNames);
             lblProjectNames.Visible = true;
-            lblProjectNames.Height = ScaleY(12);
+            lblProjectNames.Height = ScaleY(16);
             lblProjectNames.Top = headerPanel.Bottom + ScaleY(20);
 
             // line1 is hidden and line2 moves up to take its place, made taller to fit the

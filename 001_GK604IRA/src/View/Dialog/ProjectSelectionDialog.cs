@@ -109,8 +109,8 @@ namespace GK_604_IRA.View.Dialog
 					projectNameCB.Items.Add(item.Name);
 				}
 				this.Controls.Add(projectNameCB);
-				// The first project is selected before the change handler is attached, so this
-				// initial selection does not copy into idField.
+				// The first project is selected before the change handler is attached; the
+				// new-name branch below copies it into idField itself.
 				projectNameCB.SelectedIndex = 0;
 			}
 			// Projects list label
@@ -130,7 +130,7 @@ namespace GK_604_IRA.View.Dialog
 			line2.Top = title.Bottom + ScaleY(20);
 			line2.Height = ScaleY(42);
 			lblProjectNames.Text = "Project names:";
-			lblProjectNames.Height = ScaleY(12);
+			lblProjectNames.Height = ScaleY(16);
 			idField.Visible = false;
 			
 			if (projectNameCB != null)
@@ -157,6 +157,10 @@ namespace GK_604_IRA.View.Dialog
 					idField.Left = projectNameCB.Left + ScaleY(2);
 					idField.Width = projectNameCB.Width - (comboBoxBtn + ScaleX(2));
 					idField.Height = projectNameCB.Height;
+					idField.Text = projectNameCB.Text;
+					idField.Visible = true;
+					this.Controls.Add(idField);
+					idField.BringToFront();
 					idField.Focus();
 					// Watch for combo changes
 					projectNameCB.SelectedIndexChanged += new EventHandler(projectNameCB_SelectedIndexChanged);
@@ -171,19 +175,15 @@ namespace GK_604_IRA.View.Dialog
 		{
 			get
 			{
-				// When new names are allowed, this returns the typed text as a name. Otherwise it
-				// returns the Id of the first project whose name matches, or "" if none matches.
-				if (this._allowNewProject)
-					return idField.Text;
-				else
+				// The Id of the first project whose name matches the text; otherwise, when new
+				// names are allowed, the typed text as a name, else "".
+				string name = this._allowNewProject ? idField.Text : this.projectNameCB.Text;
+				foreach (var proj in this._projects)
 				{
-					foreach (var proj in this._projects)
-					{
-						if (proj.Name == this.projectNameCB.Text)
-							return proj.Id;
-					}
-					return "";
+					if (proj.Name == name)
+						return proj.Id;
 				}
+				return this._allowNewProject ? name : "";
 			}
 		}
 
