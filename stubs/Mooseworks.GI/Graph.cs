@@ -3,6 +3,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.IO;
 using System.Windows.Forms;
 using Z = ZedGraph;
 
@@ -59,30 +60,33 @@ namespace Mooseworks.GI
             get { return Rectangle.Round(_pane.Chart.Rect); }
         }
 
-        /// <summary>Moves a marker to X value x and raises its MarkerChanged.</summary>
+        /// <summary>
+        /// Moves a marker to X value x. Its MarkerChanged is raised from the message queue, so a
+        /// handler that the caller attaches right after this call hears of the move too.
+        /// </summary>
         public void SetMarkerPosition(int markerIndex, double x)
         {
             Marker m = Markers[markerIndex];
             m.Position = x;
             Invalidate();
-            m.RaiseChanged(new CursorEventArgs(new double[] { x, YAt(x) }));
+            CursorEventArgs e = new CursorEventArgs(new double[] { x, YAt(x) });
+            BeginInvoke((MethodInvoker)delegate { m.RaiseChanged(e); });
         }
 
-        /// <summary>Writes the graph as shown to a .bmp file (16 bits per pixel, else 24).</summary>
+        /// <summary>
+        /// Writes the graph as shown to a .bmp file. libgdiplus cannot draw into 16-bit bitmaps, so
+        /// every depth is saved as 24 bits; a stream is used so the path is mapped like other files.
+        /// </summary>
         public void SaveToImageFile(string file, int bitsPerPixel)
         {
-            Rectangle r = new Rectangle(0, 0, Width, Height);
-            using (Bitmap bmp = new Bitmap(Width, Height))
+            using (Bitmap bmp = new Bitmap(Width, Height, PixelFormat.Format24bppRgb))
+            using (FileStream fs = new FileStream(file, FileMode.Create))
             {
                 using (Graphics g = Graphics.FromImage(bmp))
                 {
                     Render(g);
                 }
-                PixelFormat format = bitsPerPixel == 16 ? PixelFormat.Format16bppRgb565 : PixelFormat.Format24bppRgb;
-                using (Bitmap outBmp = bmp.Clone(r, format))
-                {
-                    outBmp.Save(file, ImageFormat.Bmp);
-                }
+                bmp.Save(fs, ImageFormat.Bmp);
             }
         }
 

@@ -127,6 +127,21 @@ namespace GK_604_IRA.View.Dialog
 				return false;
 			}
 
+			// Feet surveys offer only inches; any other unit value offers centimetres and
+			// millimetres, defaulting to centimetres. The raw report takes its level unit from
+			// this choice too.
+			if( "feet"	== _file1.Units)
+			{
+				_unitsCombo.Items.Add("in");
+				_unitsCombo.Text		= "in";
+			}
+			else
+			{
+				_unitsCombo.Items.Add("cm");
+				_unitsCombo.Items.Add("mm");
+				_unitsCombo.Text		= "cm";
+			}
+
 			// Profile and deflection reports need survey data; ".gks" files are only accepted for
 			// the raw data table.
 			if( idx != VIEW_RAW_DATA_AS_TABLE)
@@ -136,20 +151,6 @@ namespace GK_604_IRA.View.Dialog
 					MessageBox.Show("Invalid file type for report selected.", "Compass file selected");
 					menuOptions.Enabled = false;
 					return false;
-				}
-
-				// Feet surveys offer only inches; any other unit value offers centimetres and
-				// millimetres, defaulting to centimetres.
-				if( "feet"	== _file1.Units)
-				{
-					_unitsCombo.Items.Add("in");
-					_unitsCombo.Text		= "in";
-				}
-				else
-				{
-					_unitsCombo.Items.Add("cm");
-					_unitsCombo.Items.Add("mm");
-					_unitsCombo.Text		= "cm";
 				}
 
 				_unitsCombo.Enabled			= true;
@@ -365,12 +366,10 @@ namespace GK_604_IRA.View.Dialog
 				labDataFile1.Text		= "Initial Data File:";
 				labDataFile2.Text		= "Current Data File:";
 
-				// Both calls load into _file1, so after the second call _file1 holds whatever
-				// txbFile2 named if that file passes, and the second check overwrites the state
-				// set by the first.
-				FileSelectionCheck(txbFile1.Text, index, false);
-
-				FileSelectionCheck(txbFile2.Text, index,  false);
+				// The second file was checked into _file2 when it was chosen, so only the first
+				// is checked again; the menu comes back when both are set.
+				if( FileSelectionCheck(txbFile1.Text, index, false) && txbFile2.Text != "")
+					menuOptions.Enabled	= true;
 			}
 			else
 			{
@@ -403,7 +402,7 @@ namespace GK_604_IRA.View.Dialog
 			{
 				if(path.Contains("_Compass"))
 				{
-					String msg			= "File, \""+path.Substring(0,path.Length-1)+"\", contains compass data and cannot be selected for reports other than \"Raw Data File as Table\".";
+					String msg			= "File, \""+path+"\", contains compass data and cannot be selected for reports other than \"Raw Data File as Table\".";
 					MessageBox.Show(msg, "Compass Data");
 					menuOptions.Enabled = false;
 					return;

@@ -362,7 +362,7 @@ namespace GK_604_IRA.View.Tables
             StringBuilder bldr = new StringBuilder();
 
             // With elevation on, each row ends in the delimiter and the elevation plus newline are
-            // appended below. Tilt rows get no elevation.
+            // appended below. Tilt rows get no elevation, so they always end in a newline.
             if (_inclElev)
                 br = _delim.ToString();
 
@@ -386,7 +386,7 @@ namespace GK_604_IRA.View.Tables
                     // Converts the ticks back to a DateTime. The date uses the current culture's
                     // short format, and the time is 24-hour.
                     DateTime dt = new DateTime(_fileData1.DateTimeVals[i]);
-                    bldr.Append(dt.ToShortDateString()).Append(" ").Append(dt.ToString("HH:mm:ss")).Append(br);
+                    bldr.Append(dt.ToShortDateString()).Append(" ").Append(dt.ToString("HH:mm:ss")).Append("\n");
                 }
                 else
                 {
