@@ -124,6 +124,10 @@ namespace GK_Lib.utils
         protected override void OnHandleCreated(EventArgs e)
         {
             base.OnHandleCreated(e);
+            // Mono's grid misses the first row added to an empty bound table; binding again recounts.
+            object source = DataSource;
+            DataSource = null;
+            DataSource = source;
             if (_pendingCell.HasValue)
             {
                 DataGridCell cell = _pendingCell.Value;

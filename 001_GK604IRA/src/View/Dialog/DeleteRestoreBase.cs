@@ -380,6 +380,7 @@ namespace GK_604_IRA.View.Dialog
             int j = 0;
             int row = 0;
             string[] fl = null;
+            char[] sep = { '\\', '/' };
 
             _projXplorerElem = element;
 
@@ -390,7 +391,7 @@ namespace GK_604_IRA.View.Dialog
             _fileComponents = new string[_fileNames.Length][];
             // idx is taken from the first file only and reused for every file. All paths are
             // expected to share that same directory prefix and length.
-            idx = _fileNames[0].LastIndexOf('\\') + 1;    
+            idx = _fileNames[0].LastIndexOfAny(sep) + 1;    
             _path = _fileNames[0].Substring(0, idx);    // get rid of the file name and keep the path  
 
             // Looked up once. An element outside the six entries in _nameIdx throws here.
@@ -412,10 +413,10 @@ namespace GK_604_IRA.View.Dialog
                         // Climbs four levels from the file. Example: "\W\P\H\D\x_1.dat" gives
                         // "\W\P\H\D", then "\W\P\H", then "\W\P", and finally the folder name "P".
                         // That name is looked up as a project id in the current workspace.
-                        string s = fileName.Substring(0, fileName.LastIndexOf('\\'));
-                        s = s.Substring(0, s.LastIndexOf('\\'));  // hole
-                        s = s.Substring(0, s.LastIndexOf('\\')); // project
-                        s = s.Substring(s.LastIndexOf('\\') + 1);
+                        string s = fileName.Substring(0, fileName.LastIndexOfAny(sep));
+                        s = s.Substring(0, s.LastIndexOfAny(sep));  // hole
+                        s = s.Substring(0, s.LastIndexOfAny(sep)); // project
+                        s = s.Substring(s.LastIndexOfAny(sep) + 1);
                         fl[1] = WorkspaceManager.Instance.CurrentWorkspace.GetProjectName(s);
 
                         // Two spaces instead of five. The toggle test compares cell text with
@@ -837,7 +838,7 @@ namespace GK_604_IRA.View.Dialog
             string path = prbLibCfg.FullPath.Substring(0, prbLibCfg.FullPath.Length-1);
             // path is not reset for each entry, so a folder chosen with "No" becomes the default
             // for the next selected library.
-            path = path.Substring(0, path.LastIndexOf('\\') + 1);
+            path = path.Substring(0, path.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
 
             // for each probelib that is "Yes" ask to replace and restore
             for (int i = 0; i < _dataTab.Rows.Count; i++)
@@ -880,24 +881,24 @@ namespace GK_604_IRA.View.Dialog
                             // see if a probe library of this name exists in this folder, ask to replace
                             foreach (string dir in Directory.GetDirectories(path))
                             {
-                                string dir1 = dir.Substring(dir.LastIndexOf('\\') + 1);
+                                string dir1 = dir.Substring(dir.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
 
                                 // if path == probe library name we've found it
                                 if( dir1 == prbLib)
                                 {
                                     DialogResult reply = MessageBox.Show("Probe Library \"" + prbLib + "\" already exists in folder: \"" + 
-                                                                          dir.Substring(0, dir.LastIndexOf('\\')) + "\"!!" +
+                                                                          dir.Substring(0, dir.LastIndexOfAny(new char[] { '\\', '/' })) + "\"!!" +
                                                                          "\n\nReplace existing probe library?", "Restore Probe Library", 
                                                                          MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 
                                     if (DialogResult.Yes != reply)  // just skip it then
                                     {
-                                        continue;
+                                        goto skip;
                                     }
                                     // remove it
                                     Directory.Delete(dir, true);
                                     // set the path to the root path of the selection
-                                    path = dir.Substring(0, dir.LastIndexOf('\\'));
+                                    path = dir.Substring(0, dir.LastIndexOfAny(new char[] { '\\', '/' }));
 
                                     // Only the first folder that matches is replaced.
                                     break; // out of loop since we should only have one prbLib of this name
@@ -918,11 +919,12 @@ namespace GK_604_IRA.View.Dialog
 
                                     if (DialogResult.Yes != reply)  // just skip it then
                                     {
-                                        continue;
+                                        goto skip;
                                     }
 
                                     // remove it
                                     Program.Instance.WorkspaceMgr.RemoveProbeLibrary(wrk);
+                                    Directory.Delete(wrk.FullPath, true);
                                     // A tree refresh happens only after a registered library is
                                     // replaced, so the tree drops the removed one.
                                     restore = true;
@@ -932,11 +934,12 @@ namespace GK_604_IRA.View.Dialog
                             break;
                     }
                     // should be a good folder
-                    if (!RestoreProbeLib(path + prbLib, file, restore))
+                    if (!RestoreProbeLib(Path.Combine(path, prbLib), file, restore))
                     {
                         continue;
                     }
                     rct++;
+                    skip: ;
                 }
             }
 
@@ -971,7 +974,7 @@ namespace GK_604_IRA.View.Dialog
             // Same derivation as for probe libraries: the parent folder of the current workspace,
             // with a trailing separator.
             string path = wc.FullPath.Substring(0, wc.FullPath.Length-1);
-            path = path.Substring(0, path.LastIndexOf('\\') + 1);
+            path = path.Substring(0, path.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
 
             // for each workspace that is "Yes" ask to replace and restore
             for (int i = 0; i < _dataTab.Rows.Count; i++)
@@ -1010,24 +1013,24 @@ namespace GK_604_IRA.View.Dialog
                             // see if a workspace of this name exists in this folder, ask to replace
                             foreach (string dir in Directory.GetDirectories(path))
                             {
-                                string dir1 = dir.Substring(dir.LastIndexOf('\\') + 1);
+                                string dir1 = dir.Substring(dir.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
 
                                 // if path == workspace name we've found it
                                 if( dir1 == wrkSpc)
                                 {
                                     DialogResult reply = MessageBox.Show("Workspace \"" + wrkSpc + "\" already exists in folder: \"" + 
-                                                                          dir.Substring(0, dir.LastIndexOf('\\')) + "\"!!" +
+                                                                          dir.Substring(0, dir.LastIndexOfAny(new char[] { '\\', '/' })) + "\"!!" +
                                                                          "\n\nReplace existing workspace?", "Restore Workspace", 
                                                                          MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 
                                     if (DialogResult.Yes != reply)  // just skip it then
                                     {
-                                        continue;
+                                        goto skip;
                                     }
                                     // remove it
                                     Directory.Delete(dir, true);
                                     // set the path to the root path of the selection
-                                    path = dir.Substring(0, dir.LastIndexOf('\\'));
+                                    path = dir.Substring(0, dir.LastIndexOfAny(new char[] { '\\', '/' }));
 
                                     break; // out of loop since we should only have one workspace of this name
                                 }
@@ -1048,10 +1051,11 @@ namespace GK_604_IRA.View.Dialog
 
                                     if (DialogResult.Yes != reply)  // just skip it then
                                     {
-                                        continue;
+                                        goto skip;
                                     }
 
                                     // remove it
+                                    Directory.Delete(Program.Instance.WorkspaceMgr.getWorkspace(nm).FullPath, true);
                                     Program.Instance.WorkspaceMgr.RemoveWorkspace(nm);
                                     // The tree is refreshed only when a registered workspace was
                                     // replaced.
@@ -1062,11 +1066,12 @@ namespace GK_604_IRA.View.Dialog
                             break;
                     }
                     // should be a good folder
-                    if (!RestoreWorkspace(path + wrkSpc, file, restore))
+                    if (!RestoreWorkspace(Path.Combine(path, wrkSpc), file, restore))
                     {
                         continue;
                     }
                     rct++;
+                    skip: ;
                 }
             }
 

@@ -205,7 +205,7 @@ namespace GK_604_IRA.View.Dialog
 
 			// button dimentions
 			int bWidth = (this.group1.Width - 6 * _xPad) / 2;
-			int bHeight = _yPad * 4;
+			int bHeight = _yPad * 5;
 			this.btnHoles.Size			= new Size(bWidth, bHeight);
             this.btnProbes.Size			= new Size(bWidth, bHeight);
 			this.btnProjects.Size		= new Size(bWidth, bHeight);
