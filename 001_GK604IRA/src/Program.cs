@@ -237,10 +237,10 @@ namespace GK_604_IRA
         }
         public string AppName { get { return (_appName); } set { _appName = value; } }
         /// <summary>
-        /// Uses the assembly CodeBase, which on the Compact Framework is a file path for the
-        /// executable; its directory is returned.
+        /// Uses the assembly Location, the file path of the executable (CodeBase is a file:// URI on
+        /// the desktop); its directory is returned.
         /// </summary>
-        public string AppExeFolder { get { return (Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase)); } }
+        public string AppExeFolder { get { return (Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)); } }
 
         /// <summary>
         /// Runs before Main, so the logger and folder paths are ready when the instance constructor

@@ -27,7 +27,9 @@ namespace GK_604D_LiveRdgs2
       string portName = (args?.Length > 2) ? args[2] : "";
       string baudRate = (args?.Length > 3) ? args[3] : "";
 
-      Windows.Application.Run(new LiveReadings(instance, warehouse, portName, baudRate));
+      // A form that closed itself while starting is already disposed.
+      LiveReadings form = new LiveReadings(instance, warehouse, portName, baudRate);
+      if (!form.IsDisposed) Windows.Application.Run(form);
     }
   }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -27,7 +26,7 @@ namespace GK_604D_LiveRdgs2.Model
     /// (A-, B-), keeps every recording in the hole's temp file and saves the survey as a .gkn file
     /// in the format that the IRA's FileData reads.
     /// </summary>
-    public class LiveReadingsProcessor : INotifyPropertyChanged
+    public class LiveReadingsProcessor
     {
         public enum AutoRecordStates { OFF, ON, PLAY, PAUSE }
 
@@ -81,7 +80,9 @@ namespace GK_604D_LiveRdgs2.Model
             _hist = new Row(_level);
         }
 
-        public event PropertyChangedEventHandler PropertyChanged;
+        /// <summary>The "&lt;property&gt;Changed" events through which the window's bindings follow the values.</summary>
+        public event EventHandler GageA_ReadChanged, GageB_ReadChanged, CompassHeadingChanged, LevelChanged;
+        public event EventHandler Hist_A1Changed, Hist_A2Changed, Hist_B1Changed, Hist_B2Changed, Hist_A1_Plus_A2Changed, Hist_B1_Plus_B2Changed;
         public event UpdateAxesStabilityEvent AxesStabilityUpdateEvent;
 
         /// <summary>The probe; null when the path names none (until ConnectProbe takes the hole's).</summary>
@@ -259,7 +260,7 @@ namespace GK_604D_LiveRdgs2.Model
             Probe.TiltUnits = units;
             Probe.save();
             File.WriteAllText(ProbeLibPath + "prblib.sav", "");
-            Notify("GageA_Read", "GageB_Read");
+            Raise(GageA_ReadChanged, GageB_ReadChanged);
             ShowRow(_hist);
         }
 
@@ -299,7 +300,7 @@ namespace GK_604D_LiveRdgs2.Model
                 if (record) _window.Clear();
                 OnUi(() =>
                 {
-                    Notify("GageA_Read", "GageB_Read", "CompassHeading");
+                    Raise(GageA_ReadChanged, GageB_ReadChanged, CompassHeadingChanged);
                     SetStable(stable);
                     if (record) RecordData();
                 });
@@ -331,11 +332,11 @@ namespace GK_604D_LiveRdgs2.Model
             else _ui.Post(s => { if (!_stop) action(); }, null);
         }
 
-        private void Notify(params string[] names)
+        private void Raise(params EventHandler[] events)
         {
-            foreach (string name in names)
+            foreach (EventHandler changed in events)
             {
-                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs(name));
+                if (changed != null) changed(this, EventArgs.Empty);
             }
         }
 
@@ -343,14 +344,14 @@ namespace GK_604D_LiveRdgs2.Model
         private void Move(double delta)
         {
             _level = Math.Max(0, Math.Round(_level + delta, 3));
-            Notify("Level");
+            Raise(LevelChanged);
         }
 
         /// <summary>Shows a row (or the empty current level) in the history.</summary>
         private void ShowRow(Row row)
         {
             _hist = row ?? new Row(_level);
-            Notify("Hist_A1", "Hist_A2", "Hist_B1", "Hist_B2", "Hist_A1_Plus_A2", "Hist_B1_Plus_B2");
+            Raise(Hist_A1Changed, Hist_A2Changed, Hist_B1Changed, Hist_B2Changed, Hist_A1_Plus_A2Changed, Hist_B1_Plus_B2Changed);
         }
 
         private Row Find(double level)

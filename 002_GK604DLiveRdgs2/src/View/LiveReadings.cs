@@ -73,8 +73,7 @@ namespace GK_604D_LiveRdgs2.View
             _lvp = new LiveReadingsProcessor(myProbePath, myHolePath, configFile, assyVer);
 
             // A probe path containing "???" means no probe was picked, so no warning is shown for
-            // it. Close() inside a constructor does not stop construction; the code below still
-            // runs.
+            // it. Close() before the handle exists disposes the form, so construction stops there.
             if (_lvp.Probe == null)
             {
                 Program.Log.Debug("Probe is null.");
@@ -86,6 +85,7 @@ namespace GK_604D_LiveRdgs2.View
                         MessageBoxDefaultButton.Button1);
                     
                     Close();
+                    return;
                 }
             }
             
@@ -93,6 +93,7 @@ namespace GK_604D_LiveRdgs2.View
             {
                 MessageBox.Show("No valid Probe Library found!", "Invalid library");
                 Close();
+                return;
             }
             
             // Only a loaded probe is compared to the hole's probe; a null probe goes on to the
@@ -101,6 +102,7 @@ namespace GK_604D_LiveRdgs2.View
             {
                 MessageBox.Show("Selected probe does not match probe assigned to hole.", "Select appropriate probe...");
                 Close();
+                return;
             }
             
             InitializeComponent();
