@@ -69,7 +69,7 @@ namespace GK_604_IRA.Configuration
 
 			this.title = new System.Windows.Forms.Label();
 			this.title.Width = panel2.Width;
-			this.title.Height = this.ScaleY(14);
+			this.title.Height = this.ScaleY(18); // a line of the bold title font
 			this.title.Top = panel2.Top;
 			this.title.Text = "...Probe Library Name";
 			this.title.Font = new System.Drawing.Font("Tahoma", 10F, System.Drawing.FontStyle.Bold);
@@ -162,6 +162,8 @@ namespace GK_604_IRA.Configuration
 				this.lbWorkspace.Text = "Probe Library names:";
 
 				this.Controls.Add(this.workspaceNameCB);
+				// Behind the borderless text box, which edits the name over it.
+				this.workspaceNameCB.SendToBack();
 				this.workspaceNameCB.Visible = true;
 				this.lbWorkspace.Width = this.Width;
 				this.workspaceNameCB.Width  = this.Width - this.ScaleX(40);
@@ -366,7 +368,7 @@ namespace GK_604_IRA.Configuration
 			this._browseButton.Text = "...";
 			this._browseButton.Top = this.idField.Top;
 			this._browseButton.Width = this.ScaleX(25);
-			this._browseButton.Height = this.ScaleY(20);
+			this._browseButton.Height = this.ScaleY(23); // room for its caption under Mono
 
 			this.idField.Width = this.Width - (this._browseButton.Width + this.ScaleX(45));
 			this._browseButton.Left = this.idField.Right + this.ScaleX(10);
@@ -381,6 +383,8 @@ namespace GK_604_IRA.Configuration
 			this.line2.Height = this.ScaleY(42);
 			this.line2.Top = this.title.Bottom + this.ScaleY(20);
 			this.idField.BorderStyle = BorderStyle.FixedSingle;
+			// Asked again, or Mono keeps the height it had without a border.
+			this.idField.Height = this._browseButton.Height;
 			//select the folder name text
 			this.idField.Focus();
 			this.idField.SelectionLength = 0;

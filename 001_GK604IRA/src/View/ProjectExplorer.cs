@@ -532,6 +532,9 @@ namespace GK_604_IRA.View
                 try
                 {
                     this.SelectedNode = _currentNodeSelection;
+                    // Mono paints the selected node of an unfocused tree in the tree's back colour,
+                    // which would hide the highlight text, so the tree takes the focus.
+                    this.Focus();
                     this.SelectedNode.ForeColor = SystemColors.HighlightText;
                     this.SelectedNode.BackColor = SystemColors.Highlight;
                     _nodeToDeselect = this.SelectedNode;
@@ -613,6 +616,9 @@ namespace GK_604_IRA.View
             HolePropertiesDialog dialog = new HolePropertiesDialog(node);
             dialog.ShowDialog(); // we don't need the return value...the owner is doing it!
             dialog.Dispose();
+            // The dialog redrew the tree while it had the focus; the tree takes it back so the
+            // new hole shows selected.
+            this.Focus();
         }
 
         private void AddProbeMenu_Click(object sender, EventArgs e)

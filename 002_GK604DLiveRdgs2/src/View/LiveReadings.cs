@@ -387,9 +387,9 @@ namespace GK_604D_LiveRdgs2.View
             labHoleName.Width = labPrbStatus.Width;
             labProbeName.Width = labPrbStatus.Width;
 
-            label11.ForeColor = Color.FromArgb(0x0193CF);
-            label12.ForeColor = Color.FromArgb(0x0193CF);
-            label13.ForeColor = Color.FromArgb(0x0193CF);
+            label11.ForeColor = Color.FromArgb(255, Color.FromArgb(0x0193CF));
+            label12.ForeColor = Color.FromArgb(255, Color.FromArgb(0x0193CF));
+            label13.ForeColor = Color.FromArgb(255, Color.FromArgb(0x0193CF));
 
             label11.Text = "Hole:";
             label12.Text = "Probe:";

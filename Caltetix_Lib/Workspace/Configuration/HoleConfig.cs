@@ -7,8 +7,10 @@ namespace Caltetix_Lib.Workspace.Configuration
     /// </summary>
     public class HoleConfig : BaseConfigObject
     {
+        /// <summary>A new hole is in feet, so its interval is the feet one.</summary>
         public HoleConfig(string id) : base(ConfigurationType.HOLE, ".hole", id)
         {
+            Increment = 2.0;
         }
 
         /// <summary>Id of the hole's probe; "???" for an unknown probe.</summary>

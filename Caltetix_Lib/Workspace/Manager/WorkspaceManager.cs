@@ -14,7 +14,8 @@ namespace Caltetix_Lib.Workspace.Manager
     /// &lt;Config&gt; &lt;Workspaces&gt;&lt;Workspace Name Folder/&gt;...&lt;/Workspaces&gt;
     /// &lt;ProbeLibraries&gt;&lt;ProbeLibrary Name Folder/&gt;...&lt;/ProbeLibraries&gt; &lt;CurrentWorkspace&gt;
     /// &lt;CurrentProbeLibrary&gt; &lt;Preferences&gt; &lt;/Config&gt;.
-    /// Registry changes are written at once; the preferences only by SavePreferences.
+    /// The current ones are kept by folder, which a rename does not change. Registry changes are
+    /// written at once; the preferences only by SavePreferences.
     /// </summary>
     public class WorkspaceManager
     {
@@ -52,8 +53,9 @@ namespace Caltetix_Lib.Workspace.Manager
             {
                 Put(mgr.ProbeLibrarys, ProbeLibConfig.createFromConfiguration((string)e.Attribute("Folder")));
             }
-            mgr._currentWorkspace = mgr.getWorkspace((string)config.Element("CurrentWorkspace"));
-            mgr._currentProbLib = mgr.GetProbeLibrary((string)config.Element("CurrentProbeLibrary"));
+            string ws = (string)config.Element("CurrentWorkspace"), lib = (string)config.Element("CurrentProbeLibrary");
+            mgr._currentWorkspace = mgr._workspaces.Find(w => w.FullPath == ws);
+            mgr._currentProbLib = mgr.ProbeLibrarys.Find(l => l.FullPath == lib);
             return _instance = mgr;
         }
 
@@ -187,8 +189,8 @@ namespace Caltetix_Lib.Workspace.Manager
             Write(new XElement("Config",
                 new XElement("Workspaces", _workspaces.Select(w => Entry("Workspace", w))),
                 new XElement("ProbeLibraries", ProbeLibrarys.Select(l => Entry("ProbeLibrary", l))),
-                new XElement("CurrentWorkspace", _currentWorkspace == null ? "" : _currentWorkspace.Name),
-                new XElement("CurrentProbeLibrary", _currentProbLib == null ? "" : _currentProbLib.Name),
+                new XElement("CurrentWorkspace", _currentWorkspace == null ? "" : _currentWorkspace.FullPath),
+                new XElement("CurrentProbeLibrary", _currentProbLib == null ? "" : _currentProbLib.FullPath),
                 prefs ?? Preferences.ToXml()), _configFile);
         }
 
