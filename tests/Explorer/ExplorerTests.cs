@@ -131,6 +131,17 @@ namespace Tests.Explorer
         }
 
         /// <summary>
+        /// The form whose modal loop runs now (Mono keeps it in the thread's context): a form that was
+        /// answered stays there until its loop ends, so the form under it is not answered too early.
+        /// </summary>
+        private static Form Waiting()
+        {
+            Type thread = typeof(Application).GetNestedType("MWFThread", Any);
+            object context = thread.GetProperty("Context", Any).GetValue(thread.GetProperty("Current", Any).GetValue(null));
+            return context == null ? null : ((ApplicationContext)context).MainForm;
+        }
+
+        /// <summary>
         /// Runs run, answering each modal form it shows with the next answer; returns each form's
         /// message (a message box's text, else its title). A form beyond the answers is cancelled.
         /// </summary>
@@ -139,8 +150,8 @@ namespace Tests.Explorer
             List<string> seen = new List<string>();
             EventHandler idle = (s, e) =>
             {
-                Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f != _form);
-                if (top == null || top.DialogResult != DialogResult.None) return;
+                Form top = Waiting();
+                if (top == null || !top.Visible || top.DialogResult != DialogResult.None) return;
                 FieldInfo msg = top.GetType().GetField("msgbox_text", Any);
                 seen.Add(msg == null ? top.Text : (string)msg.GetValue(top));
                 if (seen.Count > answers.Length) top.DialogResult = DialogResult.Cancel;
