@@ -161,8 +161,10 @@ namespace GK_604_IRA
         static void Main()
         {
             _program = new Program();
+            // The thread is never started, the splash shows on this thread; SplashThread only tells
+            // the callers of Splash.CloseSplash that a splash was shown.
             _program._splashThread = new Thread(new ThreadStart(Splash.CreateSplash));
-            Splash.ShowSplash();
+            Splash.CreateSplash();
 
             // Load all the configuration data
             _program.LoadConfigurations();

@@ -60,29 +60,20 @@ namespace GK_604_IRA
 		}
 
 		/// <summary>
-		/// Blocks until the splash closes. _me lets StopProgress reach the instance.
+		/// Shows the splash without blocking, on the calling thread; CloseSplash closes it. Under
+		/// Mono, text drawn from two threads at once can crash the program, so the splash does not
+		/// get a thread of its own. _me lets StopProgress and CloseSplash reach the instance.
 		/// </summary>
 		public static void CreateSplash() 
 		{
 			_me = new Splash();
 
-			_me.ShowDialog();
-			_me.Dispose();
-		}
-
-		/// <summary>
-		/// Shows the splash without blocking, on the calling thread. Under Mono, text drawn from two
-		/// threads at once can crash the program, so the splash does not get a thread of its own.
-		/// </summary>
-		public static void ShowSplash()
-		{
-			_me = new Splash();
 			_me.Show();
 			_me.Refresh();
 		}
 
 		/// <summary>
-		/// Closes the splash shown by ShowSplash, if it is still open.
+		/// Closes the splash shown by CreateSplash, if it is still open.
 		/// </summary>
 		public static void CloseSplash()
 		{

@@ -172,6 +172,8 @@ namespace GK_604_IRA.View.Dialog
 
 #region Member Variables
 
+        /// <summary>Path separators: '\\' in the code's own paths, '/' in Mono's directory listings.</summary>
+        private static readonly char[] _separators = { '\\', '/' };
         private string _path = "";
         /// <summary>
         /// One array per row, in the same order as _fileNames and the table rows. The row index i
@@ -380,7 +382,6 @@ namespace GK_604_IRA.View.Dialog
             int j = 0;
             int row = 0;
             string[] fl = null;
-            char[] sep = { '\\', '/' };
 
             _projXplorerElem = element;
 
@@ -391,7 +392,7 @@ namespace GK_604_IRA.View.Dialog
             _fileComponents = new string[_fileNames.Length][];
             // idx is taken from the first file only and reused for every file. All paths are
             // expected to share that same directory prefix and length.
-            idx = _fileNames[0].LastIndexOfAny(sep) + 1;    
+            idx = _fileNames[0].LastIndexOfAny(_separators) + 1;    
             _path = _fileNames[0].Substring(0, idx);    // get rid of the file name and keep the path  
 
             // Looked up once. An element outside the six entries in _nameIdx throws here.
@@ -413,10 +414,10 @@ namespace GK_604_IRA.View.Dialog
                         // Climbs four levels from the file. Example: "\W\P\H\D\x_1.dat" gives
                         // "\W\P\H\D", then "\W\P\H", then "\W\P", and finally the folder name "P".
                         // That name is looked up as a project id in the current workspace.
-                        string s = fileName.Substring(0, fileName.LastIndexOfAny(sep));
-                        s = s.Substring(0, s.LastIndexOfAny(sep));  // hole
-                        s = s.Substring(0, s.LastIndexOfAny(sep)); // project
-                        s = s.Substring(s.LastIndexOfAny(sep) + 1);
+                        string s = fileName.Substring(0, fileName.LastIndexOfAny(_separators));
+                        s = s.Substring(0, s.LastIndexOfAny(_separators));  // hole
+                        s = s.Substring(0, s.LastIndexOfAny(_separators)); // project
+                        s = s.Substring(s.LastIndexOfAny(_separators) + 1);
                         fl[1] = WorkspaceManager.Instance.CurrentWorkspace.GetProjectName(s);
 
                         // Two spaces instead of five. The toggle test compares cell text with
@@ -838,7 +839,7 @@ namespace GK_604_IRA.View.Dialog
             string path = prbLibCfg.FullPath.Substring(0, prbLibCfg.FullPath.Length-1);
             // path is not reset for each entry, so a folder chosen with "No" becomes the default
             // for the next selected library.
-            path = path.Substring(0, path.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
+            path = path.Substring(0, path.LastIndexOfAny(_separators) + 1);
 
             // for each probelib that is "Yes" ask to replace and restore
             for (int i = 0; i < _dataTab.Rows.Count; i++)
@@ -881,13 +882,13 @@ namespace GK_604_IRA.View.Dialog
                             // see if a probe library of this name exists in this folder, ask to replace
                             foreach (string dir in Directory.GetDirectories(path))
                             {
-                                string dir1 = dir.Substring(dir.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
+                                string dir1 = dir.Substring(dir.LastIndexOfAny(_separators) + 1);
 
                                 // if path == probe library name we've found it
                                 if( dir1 == prbLib)
                                 {
                                     DialogResult reply = MessageBox.Show("Probe Library \"" + prbLib + "\" already exists in folder: \"" + 
-                                                                          dir.Substring(0, dir.LastIndexOfAny(new char[] { '\\', '/' })) + "\"!!" +
+                                                                          dir.Substring(0, dir.LastIndexOfAny(_separators)) + "\"!!" +
                                                                          "\n\nReplace existing probe library?", "Restore Probe Library", 
                                                                          MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 
@@ -898,7 +899,7 @@ namespace GK_604_IRA.View.Dialog
                                     // remove it
                                     Directory.Delete(dir, true);
                                     // set the path to the root path of the selection
-                                    path = dir.Substring(0, dir.LastIndexOfAny(new char[] { '\\', '/' }));
+                                    path = dir.Substring(0, dir.LastIndexOfAny(_separators));
 
                                     // Only the first folder that matches is replaced.
                                     break; // out of loop since we should only have one prbLib of this name
@@ -974,7 +975,7 @@ namespace GK_604_IRA.View.Dialog
             // Same derivation as for probe libraries: the parent folder of the current workspace,
             // with a trailing separator.
             string path = wc.FullPath.Substring(0, wc.FullPath.Length-1);
-            path = path.Substring(0, path.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
+            path = path.Substring(0, path.LastIndexOfAny(_separators) + 1);
 
             // for each workspace that is "Yes" ask to replace and restore
             for (int i = 0; i < _dataTab.Rows.Count; i++)
@@ -1013,13 +1014,13 @@ namespace GK_604_IRA.View.Dialog
                             // see if a workspace of this name exists in this folder, ask to replace
                             foreach (string dir in Directory.GetDirectories(path))
                             {
-                                string dir1 = dir.Substring(dir.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
+                                string dir1 = dir.Substring(dir.LastIndexOfAny(_separators) + 1);
 
                                 // if path == workspace name we've found it
                                 if( dir1 == wrkSpc)
                                 {
                                     DialogResult reply = MessageBox.Show("Workspace \"" + wrkSpc + "\" already exists in folder: \"" + 
-                                                                          dir.Substring(0, dir.LastIndexOfAny(new char[] { '\\', '/' })) + "\"!!" +
+                                                                          dir.Substring(0, dir.LastIndexOfAny(_separators)) + "\"!!" +
                                                                          "\n\nReplace existing workspace?", "Restore Workspace", 
                                                                          MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 
@@ -1030,7 +1031,7 @@ namespace GK_604_IRA.View.Dialog
                                     // remove it
                                     Directory.Delete(dir, true);
                                     // set the path to the root path of the selection
-                                    path = dir.Substring(0, dir.LastIndexOfAny(new char[] { '\\', '/' }));
+                                    path = dir.Substring(0, dir.LastIndexOfAny(_separators));
 
                                     break; // out of loop since we should only have one workspace of this name
                                 }
