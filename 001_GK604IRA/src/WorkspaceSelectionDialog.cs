@@ -22,8 +22,6 @@ namespace GK_604_IRA
         private Label _lbWorkspace;
         private ComboBox _workspaceNameCB;
         private Button _browseButton;
-        private MenuItem _menuCancel;
-        private MenuItem _menuSelect;
         private readonly string _appName;
         private readonly bool _firstCall;
         private bool _selectingName = true;
@@ -286,15 +284,15 @@ namespace GK_604_IRA
 
         private void InitializeComponent()
         {
-            _menuCancel = new MenuItem();
-            _menuSelect = new MenuItem();
+            MenuItem menuCancel = new MenuItem();
+            MenuItem menuSelect = new MenuItem();
             this.SuspendLayout();
-            this.mainMenu1.MenuItems.Add(_menuCancel);
-            this.mainMenu1.MenuItems.Add(_menuSelect);
-            _menuCancel.Text = "Cancel";
-            _menuCancel.Click += new EventHandler(menuCancel_Click);
-            _menuSelect.Text = "Select";
-            _menuSelect.Click += new EventHandler(menuSelect_Click);
+            this.mainMenu1.MenuItems.Add(menuCancel);
+            this.mainMenu1.MenuItems.Add(menuSelect);
+            menuCancel.Text = "Cancel";
+            menuCancel.Click += new EventHandler(menuCancel_Click);
+            menuSelect.Text = "Select";
+            menuSelect.Click += new EventHandler(menuSelect_Click);
             this.AutoScaleDimensions = new SizeF(96F, 96F);
             this.AutoScaleMode = AutoScaleMode.Dpi;
             this.AutoScroll = true;

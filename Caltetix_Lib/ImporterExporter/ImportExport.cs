@@ -96,8 +96,9 @@ namespace Caltetix_Lib.ImporterExporter
                 {
                     library.AddProbe(Copy(new ProbeConfig(ProbeId(library, probe)), probe));
                 }
-                _mgr.AddProbeLib(library);
+                // Making it current registers it too.
                 if (makeCurrent) _mgr.CurrentProbLib = library;
+                else _mgr.AddProbeLib(library);
                 return "Probe library \"" + library.Name + "\" imported with " + library.Probes.Length + " probe(s).";
             });
         }

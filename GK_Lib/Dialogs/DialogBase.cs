@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using GK_Lib.utils;
 
 namespace GK_Lib.Dialogs
 {
@@ -11,19 +12,10 @@ namespace GK_Lib.Dialogs
     {
         protected MainMenu mainMenu1;
         /// <summary>True on high-resolution (192 DPI) screens; selects the larger images.</summary>
-        protected bool _hiRes;
-        private readonly float _dpiX;
-        private readonly float _dpiY;
+        protected bool _hiRes = GraphicUtils.HiRes;
 
         public DialogBase()
         {
-            // Read before any layout, so ScaleX/ScaleY work ahead of InitializeComponent.
-            using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
-            {
-                _dpiX = g.DpiX;
-                _dpiY = g.DpiY;
-            }
-            _hiRes = _dpiX >= 192;
             mainMenu1 = new MainMenu();
             Menu = mainMenu1;
             StartPosition = FormStartPosition.CenterScreen;
@@ -48,12 +40,12 @@ namespace GK_Lib.Dialogs
 
         public int ScaleX(int designPixels)
         {
-            return (int)(designPixels * _dpiX / 96F);
+            return GraphicUtils.ScaleX(designPixels);
         }
 
         public int ScaleY(int designPixels)
         {
-            return (int)(designPixels * _dpiY / 96F);
+            return GraphicUtils.ScaleY(designPixels);
         }
 
         protected virtual void menuCancel_Click(object sender, EventArgs e)

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using GK_Lib.utils;
 
 namespace GK_Lib.Settings
 {
@@ -22,13 +23,11 @@ namespace GK_Lib.Settings
         protected int _xPad = 5;
         protected int _yPad = 5;
         /// <summary>True on high-resolution (192 DPI) screens; selects the larger images.</summary>
-        protected bool _hiRes;
+        protected bool _hiRes = GraphicUtils.HiRes;
         protected GroupingPanel _myPane;
         protected Label errorMessageLabel = new Label();
         protected ImageButton _nextBtn = new ImageButton(false, null);
         protected ImageButton _prevBtn = new ImageButton(false, null);
-        private readonly float _dpiX;
-        private readonly float _dpiY;
 
         public event PrevNextButtonClickEvent PreviousButtonClick;
         public event PrevNextButtonClickEvent NextButtonClick;
@@ -37,12 +36,6 @@ namespace GK_Lib.Settings
 
         protected DialogPane()
         {
-            using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
-            {
-                _dpiX = g.DpiX;
-                _dpiY = g.DpiY;
-            }
-            _hiRes = _dpiX >= 192;
             errorMessageLabel.ForeColor = Color.Red;
             // Sized to its text: the pages size it to a control height, less than a line under Mono.
             errorMessageLabel.AutoSize = true;
@@ -63,12 +56,12 @@ namespace GK_Lib.Settings
 
         public int ScaleX(int designPixels)
         {
-            return (int)(designPixels * _dpiX / 96F);
+            return GraphicUtils.ScaleX(designPixels);
         }
 
         public int ScaleY(int designPixels)
         {
-            return (int)(designPixels * _dpiY / 96F);
+            return GraphicUtils.ScaleY(designPixels);
         }
 
         protected string ConvertDate(DateTime date)

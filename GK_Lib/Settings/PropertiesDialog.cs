@@ -4,13 +4,15 @@ using System.Windows.Forms;
 using Microsoft.WindowsCE.Forms;
 using Caltetix_Lib.Workspace.Configuration;
 using GK_Lib.Dialogs;
+using GK_Lib.Resources;
 
 namespace GK_Lib.Settings
 {
     /// <summary>
     /// Base of the add/edit dialogs of the configuration elements: the Cancel and Save menu items,
     /// the soft input panel, and the ID, Name, Description and Created fields of the settings pane.
-    /// The derived dialog wires Cancel and Save itself.
+    /// A dialog laid out by InitSettingsPane saves through StoreSettings; any other wires Cancel and
+    /// Save itself.
     /// </summary>
     public class PropertiesDialog : DialogBase
     {
@@ -33,6 +35,8 @@ namespace GK_Lib.Settings
         protected TextBox _descriptionField = new TextBox();
         protected TextBox _dateCreatedField = new TextBox();
         protected Label errorMessageLabel = new Label();
+        /// <summary>The element InitSettingsPane laid out.</summary>
+        private BaseConfigObject _config;
 
         protected PropertiesDialog(TreeNode node)
         {
@@ -76,11 +80,12 @@ namespace GK_Lib.Settings
 
         /// <summary>
         /// Lays out the settings pane of an element: ID, Name, a taller Description, the rows of
-        /// AddSettingsRows, Created and the error label. Cancel closes the dialog. The pads are
-        /// scaled in place, so this must run only once per dialog.
+        /// AddSettingsRows, Created and the error label. Cancel closes the dialog, Save stores the
+        /// element. The pads are scaled in place, so this must run only once per dialog.
         /// </summary>
         protected void InitSettingsPane(string title, BaseConfigObject config)
         {
+            _config = config;
             _xPad = ScaleX(_xPad);
             _yPad = ScaleY(_yPad);
             ControlBox = false;
@@ -95,7 +100,7 @@ namespace GK_Lib.Settings
             _settingsPane.CtrlHite = ScaleY(14);
             _settingsPane.ValueWidth = ScaleX(125);
             _settingsPane.InitialPad = ScaleY(25);
-            _settingsPane.CtrlFont = new Font("Tahoma", 9, FontStyle.Regular);
+            _settingsPane.CtrlFont = GK_Font.Medium;
 
             _idField.Text = config.Id;
             _idField.ReadOnly = true;
@@ -124,6 +129,7 @@ namespace GK_Lib.Settings
             ClientSize = new Size(ClientSize.Width, Math.Max(ClientSize.Height, _settingsPane.Bottom));
 
             menuCancel.Click += new EventHandler(menuCancel_Click);
+            menuSaveSettings.Click += new EventHandler(menuSaveSettings_Click);
             _nameField.TextChanged += new EventHandler(NameField_TextChanged);
             // An empty name in add mode blocks Save from the start.
             NameField_TextChanged(_nameField, EventArgs.Empty);
@@ -133,6 +139,35 @@ namespace GK_Lib.Settings
         /// <summary>Adds the element's own rows between Description and Created.</summary>
         protected virtual void AddSettingsRows()
         {
+        }
+
+        /// <summary>
+        /// Stores the element once Name and Description are written to it; throws
+        /// CaltetixConfigurationException.
+        /// </summary>
+        protected virtual void StoreSettings()
+        {
+            _config.save();
+        }
+
+        /// <summary>
+        /// Closes with OK once the element is stored; a configuration error is shown and leaves the
+        /// dialog open.
+        /// </summary>
+        private void menuSaveSettings_Click(object sender, EventArgs e)
+        {
+            _config.Name = _nameField.Text;
+            _config.Description = _descriptionField.Text;
+            try
+            {
+                StoreSettings();
+            }
+            catch (CaltetixConfigurationException ex)
+            {
+                MessageBox.Show("Configuration Error: " + ex.Message, "Configuration error");
+                return;
+            }
+            menuSave_Click(sender, e);
         }
 
         /// <summary>Adds a row whose text field shows the keyboard while it has focus.</summary>

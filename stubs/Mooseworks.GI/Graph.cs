@@ -163,20 +163,14 @@ namespace Mooseworks.GI
         private void Render(Graphics g)
         {
             _pane.Rect = new RectangleF(0, 0, Width, Height);
-            _pane.Fill = new Z.Fill(Border != null ? Border.BackColor : BackColor);
+            _pane.Fill = new Z.Fill(Border.BackColor);
             _pane.Chart.Fill = new Z.Fill(PlotBackgroundColor);
-            _pane.Title.IsVisible = Title != null && Title.Visible;
-            if (Title != null)
-            {
-                _pane.Title.Text = Title.Text;
-                SetFont(_pane.Title.FontSpec, Title.Font, Title.Color, g.DpiY);
-            }
-            _pane.Legend.IsVisible = Legend != null && Legend.Visible;
-            if (Legend != null)
-            {
-                SetFont(_pane.Legend.FontSpec, Legend.Font, Legend.TextColor, g.DpiY);
-                _pane.Legend.Fill = new Z.Fill(Legend.BackColor);
-            }
+            _pane.Title.IsVisible = Title.Visible;
+            _pane.Title.Text = Title.Text;
+            SetFont(_pane.Title.FontSpec, Title.Font, Title.Color, g.DpiY);
+            _pane.Legend.IsVisible = Legend.Visible;
+            SetFont(_pane.Legend.FontSpec, Legend.Font, Legend.TextColor, g.DpiY);
+            _pane.Legend.Fill = new Z.Fill(Legend.BackColor);
 
             bool top = XAxisPlacement == XAxisPlacement.Top;
             _x = top ? (Z.Axis)_pane.X2Axis : _pane.XAxis;
@@ -230,7 +224,7 @@ namespace Mooseworks.GI
             }
             g.ResetClip();
 
-            if (Border == null || Border.Style == BorderStyle.None) return;
+            if (Border.Style == BorderStyle.None) return;
             if (Border.Style == BorderStyle.Fixed3D)
             {
                 ControlPaint.DrawBorder3D(g, ClientRectangle, Border3DStyle.Sunken);
@@ -293,8 +287,7 @@ namespace Mooseworks.GI
 
         private static void SetGrid(Z.MinorGrid zg, Grid grid)
         {
-            zg.IsVisible = grid != null && grid.Visible;
-            if (grid == null) return;
+            zg.IsVisible = grid.Visible;
             zg.Color = grid.Color;
             zg.DashOff = grid.Dashed ? 5 : 0;
         }

@@ -45,6 +45,7 @@ namespace GK_604D_LiveRdgs2.Model
         private readonly Preferences _prefs;
         private readonly int _filter;
         private readonly RemoteModuleConnection _rm;
+        private readonly ProbeLibConfig _lib;
         /// <summary>Held while the module is in use, so the polling pauses during a compass calibration.</summary>
         private readonly object _sync = new object();
         private readonly Queue<double[]> _window = new Queue<double[]>();
@@ -70,8 +71,8 @@ namespace GK_604D_LiveRdgs2.Model
             AutoRecState = _prefs.GetPreference("AutoRecord", "Disable") == "Enable" ? AutoRecordStates.ON : AutoRecordStates.OFF;
             Hole = HoleConfig.createFromConfiguration(myHolePath) ?? new HoleConfig("");
             if (!myProbePath.Contains("???")) Probe = ProbeConfig.createFromConfiguration(myProbePath);
-            string lib = Parent(myProbePath);
-            ProbeLibPath = ProbeLibConfig.createFromConfiguration(lib) == null ? "" : lib + Path.DirectorySeparatorChar;
+            _lib = ProbeLibConfig.createFromConfiguration(Parent(myProbePath));
+            ProbeLibPath = _lib == null ? "" : _lib.FullPath;
             ProjectConfig project = ProjectConfig.createFromConfiguration(Parent(Hole.FullPath));
             _projectName = project == null ? "" : project.Name;
             _port = _prefs.LastComPort == "" ? "COM5:" : _prefs.LastComPort;
@@ -119,7 +120,7 @@ namespace GK_604D_LiveRdgs2.Model
         /// </summary>
         public bool ConnectProbe()
         {
-            if (Probe == null) Probe = ProbeConfig.createFromConfiguration(ProbeLibPath + Hole.ProbeID);
+            if (Probe == null) Probe = _lib.GetProbe(Hole.ProbeID);
             if (Probe == null)
             {
                 MessageBox.Show("No probe is assigned to hole " + Hole.Name + ".", "Problem connecting to probe");

@@ -4,24 +4,12 @@ using System.Resources;
 namespace GK_604D_LiveRdgs2.Properties
 {
     /// <summary>
-    /// The program's images, read from the embedded Resources.resx (written by hand in the style of
+    /// The program's images, read from the embedded Resources.resx (written by hand in place of
     /// the class that ResGen generates).
     /// </summary>
     internal static class Resources
     {
-        private static ResourceManager _resourceMan;
-
-        internal static ResourceManager ResourceManager
-        {
-            get
-            {
-                if (_resourceMan == null)
-                {
-                    _resourceMan = new ResourceManager("GK_604D_LiveRdgs2.Properties.Resources", typeof(Resources).Assembly);
-                }
-                return _resourceMan;
-            }
-        }
+        private static readonly ResourceManager _manager = new ResourceManager("GK_604D_LiveRdgs2.Properties.Resources", typeof(Resources).Assembly);
 
         internal static Bitmap IMG_BigRecord { get { return GetBitmap("IMG_BigRecord"); } }
         internal static Bitmap IMG_Circling { get { return GetBitmap("IMG_Circling"); } }
@@ -32,7 +20,7 @@ namespace GK_604D_LiveRdgs2.Properties
 
         private static Bitmap GetBitmap(string name)
         {
-            return (Bitmap)ResourceManager.GetObject(name);
+            return (Bitmap)_manager.GetObject(name);
         }
     }
 }

@@ -33,7 +33,7 @@ namespace Caltetix_Lib.Workspace.Configuration
         public string Name { get { return Get<string>(); } set { Set(value); } }
         public string Description { get { return Get<string>(); } set { Set(value); } }
         public DateTime DateCreated { get { return Get<DateTime>(); } }
-        public string FullPath { get; protected set; }
+        public string FullPath { get; private set; }
         public ConfigurationType ConfigType { get; }
 
         /// <summary>Unregisters a child (never touches its folder); false if it is not a child.</summary>
@@ -61,6 +61,13 @@ namespace Caltetix_Lib.Workspace.Configuration
             {
                 throw new CaltetixConfigurationException("Cannot save " + _fileName + " of \"" + Name + "\" in \"" + FullPath + "\": " + ex.Message, ex);
             }
+        }
+
+        /// <summary>Moves the element to folder and writes its config file there.</summary>
+        public void saveAsNewConfiguration(string folder)
+        {
+            FullPath = ToFolder(folder);
+            save();
         }
 
         /// <summary>The element as XML: a root named by ConfigType with one child per value.</summary>
@@ -91,7 +98,7 @@ namespace Caltetix_Lib.Workspace.Configuration
         }
 
         /// <summary>folder with one trailing separator; "" stays "".</summary>
-        protected static string ToFolder(string folder)
+        private static string ToFolder(string folder)
         {
             return string.IsNullOrEmpty(folder) ? "" : folder.TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
         }

@@ -52,13 +52,6 @@ namespace Caltetix_Lib.Workspace.Configuration
             return _probes.Remove(child as ProbeConfig);
         }
 
-        /// <summary>Moves the library to folder and writes its config file there.</summary>
-        public void saveAsNewConfiguration(string folder)
-        {
-            FullPath = ToFolder(folder);
-            save();
-        }
-
         /// <summary>The library and its probes read from folder; null if folder holds none.</summary>
         public static ProbeLibConfig createFromConfiguration(string folder)
         {

@@ -50,13 +50,6 @@ namespace Caltetix_Lib.Workspace.Configuration
             return _projects.Remove(child as ProjectConfig);
         }
 
-        /// <summary>Moves the workspace to folder and writes its config file there.</summary>
-        public void saveAsNewConfiguration(string folder)
-        {
-            FullPath = ToFolder(folder);
-            save();
-        }
-
         /// <summary>The workspace and its projects read from folder; null if folder holds none.</summary>
         public static WorkspaceConfig createFromConfiguration(string folder)
         {

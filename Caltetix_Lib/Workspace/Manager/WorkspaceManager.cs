@@ -29,7 +29,6 @@ namespace Caltetix_Lib.Workspace.Manager
         {
             _configFile = configFile;
             Preferences = new Preferences(config == null ? null : config.Element("Preferences"));
-            ProbeLibrarys = new List<ProbeLibConfig>();
         }
 
         public static WorkspaceManager Instance { get { return _instance; } }
@@ -77,8 +76,8 @@ namespace Caltetix_Lib.Workspace.Manager
         }
 
         /// <summary>The known probe libraries, in the order they were added.</summary>
-        public List<ProbeLibConfig> ProbeLibrarys { get; private set; }
-        public Preferences Preferences { get; private set; }
+        public List<ProbeLibConfig> ProbeLibrarys { get; } = new List<ProbeLibConfig>();
+        public Preferences Preferences { get; }
 
         public string[] WorkspaceNames { get { return _workspaces.Select(w => w.Name).ToArray(); } }
 
@@ -179,8 +178,8 @@ namespace Caltetix_Lib.Workspace.Manager
         }
 
         /// <summary>
-        /// Writes Config.xml. Without withPrefs the preferences in the file are kept, since the
-        /// live-readings program may have changed them.
+        /// Writes Config.xml. Without withPrefs the preferences in the file are kept, since only
+        /// SavePreferences writes them.
         /// </summary>
         private void Save(bool withPrefs)
         {

@@ -71,7 +71,6 @@ namespace GK_Lib.Settings.Probe
             _gageCmdBField.Text = _probe.GageCommandB;
 
             InitSettingsPane("Probe Settings", _probe);
-            menuSaveSettings.Click += new EventHandler(menuSaveSettings_Click);
         }
 
         protected override void AddSettingsRows()
@@ -84,35 +83,24 @@ namespace GK_Lib.Settings.Probe
         }
 
         /// <summary>
-        /// Closes with OK once the probe is saved or added; a configuration error is shown and
-        /// leaves the dialog open.
+        /// Writes the probe's own fields, then adds a new probe to its library or saves an edited
+        /// one; once stored, a change to those fields leaves an upload pending.
         /// </summary>
-        private void menuSaveSettings_Click(object sender, EventArgs e)
+        protected override void StoreSettings()
         {
             ProbeType type = (ProbeType)_typeField.SelectedItem;
             bool probeChanged = _probe.SerialNumber != _serialNumField.Text || _probe.ModelNum != _modelNumField.Text
                 || _probe.Type != type || _probe.GageCommandA != _gageCmdAField.Text || _probe.GageCommandB != _gageCmdBField.Text;
-            _probe.Name = _nameField.Text;
-            _probe.Description = _descriptionField.Text;
             _probe.SerialNumber = _serialNumField.Text;
             _probe.ModelNum = _modelNumField.Text;
             _probe.Type = type;
             _probe.GageCommandA = _gageCmdAField.Text;
             _probe.GageCommandB = _gageCmdBField.Text;
-            try
-            {
-                if (_newProbe)
-                    (_parentNode.Tag as ProbeLibConfig ?? WorkspaceManager.getInstance().CurrentProbLib).AddProbe(_probe);
-                else
-                    _probe.save();
-            }
-            catch (CaltetixConfigurationException ex)
-            {
-                MessageBox.Show("Configuration Error: " + ex.Message, "Configuration error");
-                return;
-            }
+            if (_newProbe)
+                (_parentNode.Tag as ProbeLibConfig ?? WorkspaceManager.getInstance().CurrentProbLib).AddProbe(_probe);
+            else
+                _probe.save();
             _uploadPending = probeChanged;
-            menuSave_Click(sender, e);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 
 using Caltetix_Lib.Workspace.Configuration;
@@ -47,30 +46,15 @@ namespace GK_Lib.Settings.Project
                 _newProject = true;
             }
             InitSettingsPane("Project Settings", _project);
-            menuSaveSettings.Click += new EventHandler(menuSaveSettings_Click);
         }
 
-        /// <summary>
-        /// Closes with OK once the project is saved or added; a configuration error is shown and
-        /// leaves the dialog open.
-        /// </summary>
-        private void menuSaveSettings_Click(object sender, EventArgs e)
+        /// <summary>Adds a new project to the current workspace, or saves an edited one.</summary>
+        protected override void StoreSettings()
         {
-            _project.Name = _nameField.Text;
-            _project.Description = _descriptionField.Text;
-            try
-            {
-                if (_newProject)
-                    WorkspaceManager.getInstance().addProject(_project);
-                else
-                    _project.save();
-            }
-            catch (CaltetixConfigurationException ex)
-            {
-                MessageBox.Show("Configuration Error: " + ex.Message, "Configuration error");
-                return;
-            }
-            menuSave_Click(sender, e);
+            if (_newProject)
+                WorkspaceManager.getInstance().addProject(_project);
+            else
+                _project.save();
         }
     }
 }
