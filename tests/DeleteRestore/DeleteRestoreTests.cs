@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using Caltetix_Lib.Workspace.Configuration;
 using Caltetix_Lib.Workspace.Manager;
@@ -10,6 +9,7 @@ using GK_604_IRA;
 using GK_604_IRA.View.Dialog;
 using GK_Lib.utils;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests.DeleteRestore
 {
@@ -20,7 +20,6 @@ namespace Tests.DeleteRestore
     /// </summary>
     public class DeleteRestoreTests : IDisposable
     {
-        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
         private readonly string _app;
         private readonly string _trash;
         private readonly WorkspaceManager _mgr;
@@ -28,11 +27,9 @@ namespace Tests.DeleteRestore
 
         public DeleteRestoreTests()
         {
-            _app = Path.Combine(Path.GetTempPath(), "dr-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
-            typeof(Program).GetField("_commonAppDataFolder", Any).SetValue(null, _app);
-            Program program = (Program)Activator.CreateInstance(typeof(Program), true);
-            typeof(Program).GetField("_program", Any).SetValue(null, program);
-            _mgr = program.WorkspaceMgr = WorkspaceManager.createNewConfiguration(_app + "Config.xml", _app + "Conversions.xml");
+            _app = TempFolder("dr-");
+            UseAppData(_app);
+            _mgr = NewProgram().WorkspaceMgr = NewConfiguration(_app);
             _trash = Program.SharedWorkspacesFolder + "temp$$$$" + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(_trash);
         }
@@ -41,31 +38,6 @@ namespace Tests.DeleteRestore
         {
             _timers.ForEach(t => t.Dispose());
             Directory.Delete(_app, true);
-        }
-
-        private WorkspaceConfig Workspace(string name)
-        {
-            WorkspaceConfig ws = new WorkspaceConfig("", name, "", Program.SharedWorkspacesFolder + name, true);
-            ws.saveAsNewConfiguration(ws.FullPath);
-            _mgr.AddWorkspace(ws);
-            return ws;
-        }
-
-        private ProbeLibConfig Library(string name)
-        {
-            ProbeLibConfig lib = new ProbeLibConfig("", name, "", Program.SharedProbeLibFolder + name, true);
-            lib.saveAsNewConfiguration(lib.FullPath);
-            _mgr.AddProbeLib(lib);
-            return lib;
-        }
-
-        private static HoleConfig Hole(WorkspaceConfig ws, string hole)
-        {
-            ProjectConfig project = new ProjectConfig("") { Name = "P1" };
-            ws.addProject(project);
-            HoleConfig h = new HoleConfig("") { Name = hole };
-            project.AddHole(h);
-            return h;
         }
 
         /// <summary>Moves element's folder into the trash under name, as Delete Element does.</summary>
@@ -97,16 +69,6 @@ namespace Tests.DeleteRestore
             return dlg;
         }
 
-        private static object Call(object target, string method, params object[] args)
-        {
-            return target.GetType().GetMethod(method, Any).Invoke(target, args);
-        }
-
-        private static T Get<T>(object target, string field)
-        {
-            return (T)target.GetType().GetField(field, Any).GetValue(target);
-        }
-
         private static string[] Info(DeleteRestoreBase dlg)
         {
             return Array.ConvertAll(Get<TextBox[]>(dlg, "_infoTxtBoxes"), box => box.Text);
@@ -133,13 +95,12 @@ namespace Tests.DeleteRestore
             {
                 foreach (Form box in Application.OpenForms)
                 {
-                    FieldInfo text = box.GetType().GetField("msgbox_text", Any);
-                    if (text == null || box == last)
+                    if (!IsMessageBox(box, out string text) || box == last)
                     {
                         continue;
                     }
                     last = box;
-                    texts.Add((string)text.GetValue(box));
+                    texts.Add(text);
                     foreach (Control c in box.Controls)
                     {
                         if (texts.Count <= buttons.Length && c.Text == buttons[texts.Count - 1])
@@ -212,9 +173,9 @@ namespace Tests.DeleteRestore
         [Fact]
         public void RestorePutsTheSelectedHoleBackInItsProjectAndCountsIt()
         {
-            Workspace("Site A");
-            WorkspaceConfig site = Workspace("Site B");
-            HoleConfig hole = Hole(site, "H2");
+            AddWorkspace(_mgr, "Site A");
+            WorkspaceConfig site = AddWorkspace(_mgr, "Site B");
+            HoleConfig hole = AddHole(AddProject(site, "P1"), "H2");
             ProjectConfig project = site.getProjects()[0];
             project.delete(hole);
             Park(hole, "Site B!P1!H2");
@@ -232,8 +193,8 @@ namespace Tests.DeleteRestore
         [Fact]
         public void AWorkspaceIsRestoredBesideTheCurrentOne()
         {
-            Workspace("Site A");
-            WorkspaceConfig site = Workspace("Site B");
+            AddWorkspace(_mgr, "Site A");
+            WorkspaceConfig site = AddWorkspace(_mgr, "Site B");
             _mgr.RemoveWorkspace(site);
             Park(site, "Site B");
             DeleteRestoreBase dlg = Open(Listed("_workspaceFolders"), ConfigElements.Workspace, "Name:");
@@ -249,11 +210,11 @@ namespace Tests.DeleteRestore
         [Fact]
         public void DecliningToReplaceAProbeLibraryOfTheSameNameLeavesTheArchive()
         {
-            _mgr.CurrentProbLib = Library("Lib 1");
-            ProbeLibConfig old = Library("Lib 2");
+            _mgr.CurrentProbLib = AddProbeLib(_mgr, "Lib 1");
+            ProbeLibConfig old = AddProbeLib(_mgr, "Lib 2");
             _mgr.RemoveProbeLibrary(old);
             Park(old, "Lib 2");
-            Library("Lib 2");
+            AddProbeLib(_mgr, "Lib 2");
             DeleteRestoreBase dlg = Open(Listed("_probeLibFolders"), ConfigElements.ProbeLib, "Library Name:");
             Tap(dlg, 0);
 
@@ -273,7 +234,7 @@ namespace Tests.DeleteRestore
             Call(holes, "menuDelete_Click", null, EventArgs.Empty);
             Assert.Empty(Directory.GetDirectories(_trash));
 
-            HoleConfig hole = Hole(Workspace("Site A"), "H1");
+            HoleConfig hole = AddHole(AddProject(AddWorkspace(_mgr, "Site A"), "P1"), "H1");
             File.WriteAllText(hole.FullPath + "data/H1_001.gkn", "");
             File.WriteAllText(hole.FullPath + "data/H1_002.gkn", "");
             DeleteRestoreBase files = Open(Listed("_dataFiles", hole.FullPath + "data"), ConfigElements.Data, "Hole:", "Project:", "Date/Time:");

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Caltetix_Lib.Workspace.Configuration;
 using Caltetix_Lib.Workspace.Conversions;
@@ -13,6 +12,7 @@ using GK_604_IRA.Settings.Hole;
 using GK_604_IRA.View;
 using GK_604_IRA.View.Dialog;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests.Explorer
 {
@@ -22,9 +22,8 @@ namespace Tests.Explorer
     /// </summary>
     public class ExplorerTests : IDisposable
     {
-        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
         private static readonly char Sep = Path.DirectorySeparatorChar;
-        private readonly string _temp = Path.Combine(Path.GetTempPath(), "explorer-" + Guid.NewGuid().ToString("N")) + Sep;
+        private readonly string _temp = TempFolder("explorer-");
         private readonly WorkspaceManager _mgr;
         private readonly WorkspaceConfig _ws;
         private readonly ProbeLibConfig _lib;
@@ -33,13 +32,12 @@ namespace Tests.Explorer
 
         public ExplorerTests()
         {
-            typeof(Program).GetField("_commonAppDataFolder", Any).SetValue(null, _temp);
-            Program program = (Program)Activator.CreateInstance(typeof(Program), true);
-            typeof(Program).GetField("_program", Any).SetValue(null, program);
+            UseAppData(_temp);
+            Program program = NewProgram();
             typeof(Program).GetField("_workspaceLoaded", Any).SetValue(program, true);
-            program.WorkspaceMgr = _mgr = WorkspaceManager.createNewConfiguration(_temp + "Config.xml", _temp + "Conversions.xml");
-            _ws = Workspace("WS");
-            _lib = Library("Lib");
+            program.WorkspaceMgr = _mgr = NewConfiguration(_temp);
+            _ws = AddWorkspace(_mgr, "WS");
+            _lib = AddProbeLib(_mgr, "Lib");
         }
 
         public void Dispose()
@@ -47,38 +45,6 @@ namespace Tests.Explorer
             if (_form != null) _form.Dispose();
             typeof(Program).GetField("_mainForm", Any).SetValue(null, null);
             Directory.Delete(_temp, true);
-        }
-
-        private WorkspaceConfig Workspace(string name)
-        {
-            WorkspaceConfig ws = new WorkspaceConfig("", name, "", "", true);
-            ws.saveAsNewConfiguration(Program.SharedWorkspacesFolder + name);
-            _mgr.AddWorkspace(ws);
-            return ws;
-        }
-
-        private ProbeLibConfig Library(string name)
-        {
-            ProbeLibConfig lib = new ProbeLibConfig("", name, "", "", true);
-            lib.saveAsNewConfiguration(Program.SharedProbeLibFolder + name);
-            _mgr.AddProbeLib(lib);
-            return lib;
-        }
-
-        private ProjectConfig AddProject(string name)
-        {
-            ProjectConfig project = new ProjectConfig(ProjectConfig.generateNewId());
-            project.Name = name;
-            _ws.addProject(project);
-            return project;
-        }
-
-        private static HoleConfig AddHole(ProjectConfig project, string name)
-        {
-            HoleConfig hole = new HoleConfig(HoleConfig.generateNewId());
-            hole.Name = name;
-            project.AddHole(hole);
-            return hole;
         }
 
         private ProbeConfig AddProbe(string name, ProbeType type = ProbeType.Inclinometer, string model = "")
@@ -103,11 +69,6 @@ namespace Tests.Explorer
             typeof(Program).GetField("_mainForm", Any).SetValue(null, _form);
             _pe = _form.ProjectExplorer;
             _form.Show();
-        }
-
-        private static T Get<T>(object o, string field)
-        {
-            return (T)o.GetType().GetField(field, Any).GetValue(o);
         }
 
         private static void Set(object o, string field, string text)
@@ -152,8 +113,7 @@ namespace Tests.Explorer
             {
                 Form top = Waiting();
                 if (top == null || !top.Visible || top.DialogResult != DialogResult.None) return;
-                FieldInfo msg = top.GetType().GetField("msgbox_text", Any);
-                seen.Add(msg == null ? top.Text : (string)msg.GetValue(top));
+                seen.Add(IsMessageBox(top, out string msg) ? msg : top.Text);
                 if (seen.Count > answers.Length) top.DialogResult = DialogResult.Cancel;
                 else answers[seen.Count - 1](top);
             };
@@ -176,17 +136,6 @@ namespace Tests.Explorer
             _pe.SelectedNode = Node(element);
             return Answering(() => _pe.ContextMenu.MenuItems.Cast<MenuItem>().SelectMany(m => new[] { m }.Concat(m.MenuItems.Cast<MenuItem>()))
                 .First(m => m.Text == item).PerformClick(), answers);
-        }
-
-        /// <summary>Clicks the menu item or button labelled label.</summary>
-        private static Action<Form> Press(string label)
-        {
-            return f =>
-            {
-                MenuItem item = (f.Menu == null) ? null : f.Menu.MenuItems.Cast<MenuItem>().FirstOrDefault(m => m.Text == label);
-                if (item != null) item.PerformClick();
-                else f.Controls.OfType<Button>().First(b => b.Text.Trim() == label).PerformClick();
-            };
         }
 
         /// <summary>Types text into a selection dialog's field and presses Select.</summary>
@@ -257,7 +206,7 @@ namespace Tests.Explorer
         [Fact]
         public void EditSettings_ShowsTheElementAndARenameShowsInTheTreeAndSurvivesARestart()
         {
-            ProjectConfig project = AddProject("P");
+            ProjectConfig project = AddProject(_ws, "P");
             Open();
             foreach (BaseConfigObject element in new BaseConfigObject[] { _ws, project, _lib })
             {
@@ -290,7 +239,7 @@ namespace Tests.Explorer
         [Fact]
         public void AddHole_ChecksProbeAndUnitsPagesToTheParametersAndSaves_EditRenames()
         {
-            ProjectConfig project = AddProject("P");
+            ProjectConfig project = AddProject(_ws, "P");
             ProbeConfig tilt = AddProbe("T", ProbeType.Tilt, "6000-E");
             Open();
             double meters = 0;
@@ -348,7 +297,7 @@ namespace Tests.Explorer
         [Fact]
         public void SelectingAHole_ShowsItAndItsProbeAndEnablesLiveReadings()
         {
-            HoleConfig hole = AddHole(AddProject("P"), "H");
+            HoleConfig hole = AddHole(AddProject(_ws, "P"), "H");
             hole.ProbeID = AddProbe("S").Id;
             Open();
             _form.LiveReadingsEnableDisable = false;
@@ -361,11 +310,11 @@ namespace Tests.Explorer
         [Fact]
         public void DeleteElement_ParksEachFolderUnderItsArchiveNameForFileMaintenance()
         {
-            ProjectConfig project = AddProject("P");
+            ProjectConfig project = AddProject(_ws, "P");
             AddHole(project, "H");
             AddProbe("S");
-            Workspace("Other");
-            Library("Lib2");
+            AddWorkspace(_mgr, "Other");
+            AddProbeLib(_mgr, "Lib2");
             Open();
             Menu(project.Holes[0], "Delete Element", Press("Yes"));
             Menu(_lib.Probes[0], "Delete Element", Press("Yes"));
@@ -390,7 +339,7 @@ namespace Tests.Explorer
         [Fact]
         public void SortElements_OrdersProjectsHolesAndProbesByCreationDateAndTheChoiceIsKept()
         {
-            ProjectConfig a = AddProject("A"), b = AddProject("B");
+            ProjectConfig a = AddProject(_ws, "A"), b = AddProject(_ws, "B");
             HoleConfig h1 = AddHole(b, "H1"), h2 = AddHole(b, "H2");
             ProbeConfig s1 = AddProbe("S1"), s2 = AddProbe("S2");
             Date(a, 2020); Date(h1, 2020); Date(s1, 2020);
@@ -410,7 +359,7 @@ namespace Tests.Explorer
         [Fact]
         public void Ids_AreNewForEachElementAndNameItsFolder()
         {
-            ProjectConfig project = AddProject("P");
+            ProjectConfig project = AddProject(_ws, "P");
             HoleConfig hole = AddHole(project, "H");
             Assert.NotEqual(HoleConfig.generateNewId(), HoleConfig.generateNewId());
             Assert.Equal("WPHS", _ws.Id.Substring(0, 1) + project.Id[0] + hole.Id[0] + ProbeConfig.generateNewId()[0]);
@@ -421,7 +370,7 @@ namespace Tests.Explorer
         [Fact]
         public void Lookups_OfUnknownNamesGiveEmptyIdsAndOfUnknownIdsNull()
         {
-            ProjectConfig project = AddProject("P");
+            ProjectConfig project = AddProject(_ws, "P");
             AddHole(project, "H");
             AddProbe("S");
             Assert.Equal(project.Id, _ws.GetProjectId("P"));
@@ -434,7 +383,7 @@ namespace Tests.Explorer
         [Fact]
         public void UnitCheck_ATiltProbeModelTellsItsUnitsAndAnUnreadableOneIsConfirmed()
         {
-            ProjectConfig project = AddProject("P");
+            ProjectConfig project = AddProject(_ws, "P");
             HoleConfig hole = AddHole(project, "H");
             Open();
             bool Save(string model, ProbeType type, params Action<Form>[] answers)

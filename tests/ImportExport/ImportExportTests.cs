@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using ImpExp = Caltetix_Lib.ImporterExporter.ImportExport;
@@ -13,6 +12,7 @@ using GK_604_IRA.View.Dialog;
 using GK_Lib.Dialogs;
 using GK_Lib.utils;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests.ImportExport
 {
@@ -22,7 +22,6 @@ namespace Tests.ImportExport
     /// </summary>
     public class ImportExportTests : IDisposable
     {
-        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
         private readonly string _temp = Path.Combine(Path.GetTempPath(), "impexp-" + Guid.NewGuid().ToString("N")) + "/";
 
         public ImportExportTests()
@@ -39,13 +38,9 @@ namespace Tests.ImportExport
         private WorkspaceManager NewManager(string name)
         {
             string root = _temp + name + "/";
-            WorkspaceManager mgr = WorkspaceManager.createNewConfiguration(root + "Config.xml", root + "Conversions.xml");
-            WorkspaceConfig ws = new WorkspaceConfig("", name, "", "", true);
-            ws.saveAsNewConfiguration(root + "ws");
-            mgr.AddWorkspace(ws);
-            ProbeLibConfig lib = new ProbeLibConfig("", name + " lib", "", "", true);
-            lib.saveAsNewConfiguration(root + "lib");
-            mgr.AddProbeLib(lib);
+            WorkspaceManager mgr = NewConfiguration(root);
+            AddWorkspace(mgr, name, root + "ws");
+            AddProbeLib(mgr, name + " lib", root + "lib");
             return mgr;
         }
 
@@ -248,9 +243,9 @@ namespace Tests.ImportExport
             }
             using (DataExportDialog dlg = new DataExportDialog(files, "BH-1", true))
             {
-                typeof(DataFileSelectionDlg).GetMethod("DataGrid_CellSelected", Private)
+                typeof(DataFileSelectionDlg).GetMethod("DataGrid_CellSelected", Any)
                     .Invoke(dlg, new object[] { null, new SelectionEventArgs(1, 1, "     No") });
-                object summary = typeof(DataExportDialog).GetMethod("Export", Private).Invoke(dlg, new object[] { _temp + "out" });
+                object summary = typeof(DataExportDialog).GetMethod("Export", Any).Invoke(dlg, new object[] { _temp + "out" });
                 Assert.Equal("Exported 1 data file(s) to \"" + _temp + "out\".", summary);
                 Assert.Equal(new[] { "H1_002.gks" }, Directory.GetFiles(_temp + "out").Select(Path.GetFileName));
                 Assert.Equal(_temp + "out", dlg.ExportPath);

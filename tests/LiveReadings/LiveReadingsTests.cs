@@ -16,6 +16,7 @@ using GK_604_IRA;
 using GK_604_IRA.View.Tables;
 using GK_604D_LiveRdgs2.Model;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests.LiveReadings
 {
@@ -27,9 +28,8 @@ namespace Tests.LiveReadings
     /// </summary>
     public class LiveReadingsTests : IDisposable
     {
-        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
         private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
-        private readonly string _temp = Path.Combine(Path.GetTempPath(), "lr-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+        private readonly string _temp = TempFolder("lr-");
         private readonly WorkspaceManager _mgr;
         private readonly HoleConfig _hole = new HoleConfig("");
         private readonly ProbeLibConfig _lib;
@@ -39,24 +39,15 @@ namespace Tests.LiveReadings
 
         public LiveReadingsTests()
         {
-            _mgr = WorkspaceManager.createNewConfiguration(_temp + "Config.xml", _temp + "Conversions.xml");
-            WorkspaceConfig ws = new WorkspaceConfig("", "WS", "", _temp + "WS", true);
-            ws.save();
-            _mgr.AddWorkspace(ws);
-            ProjectConfig project = new ProjectConfig("");
-            project.Name = "Demo Project";
-            ws.addProject(project);
+            _mgr = NewConfiguration(_temp);
+            ProjectConfig project = AddProject(AddWorkspace(_mgr, "WS", _temp + "WS"), "Demo Project");
             _hole.Name = "H1";
             _hole.Increment = 2;
             _hole.InitialDepth = 10;
             project.AddHole(_hole);
-            _lib = new ProbeLibConfig("", "Lib", "", _temp + "Lib", true);
-            _lib.save();
-            _mgr.AddProbeLib(_lib);
-            Program program = (Program)Activator.CreateInstance(typeof(Program), true);
-            program.WorkspaceMgr = _mgr;
-            typeof(Program).GetField("_program", Any).SetValue(null, program);
-            typeof(Program).GetField("_commonAppDataFolder", Any).SetValue(null, _temp);
+            _lib = AddProbeLib(_mgr, "Lib", _temp + "Lib");
+            NewProgram().WorkspaceMgr = _mgr;
+            UseAppData(_temp);
         }
 
         public void Dispose()

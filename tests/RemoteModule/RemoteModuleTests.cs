@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
@@ -13,6 +12,7 @@ using GK_604_IRA;
 using GK_604_IRA.View.Utils;
 using GK_Lib.Connections;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests.RemoteModule
 {
@@ -22,8 +22,6 @@ namespace Tests.RemoteModule
     /// </summary>
     public class RemoteModuleTests
     {
-        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-
         /// <summary>The stand-in started by start.sh on a temp path; killed on Dispose.</summary>
         private sealed class Device : IDisposable
         {
@@ -59,9 +57,7 @@ namespace Tests.RemoteModule
                 Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Visible && !done.Contains(x));
                 if (null == f || done.Count == answers.Length) return;
                 done.Add(f);
-                // Mono's message box form keeps its message in this field.
-                FieldInfo msg = f.GetType().GetField("msgbox_text", Any);
-                seen.Add(null != msg ? (string)msg.GetValue(f) : f.Controls.OfType<Label>().First().Text);
+                seen.Add(IsMessageBox(f, out string msg) ? msg : f.Controls.OfType<Label>().First().Text);
                 answers[done.Count - 1](f);
             };
             Application.Idle += idle;
@@ -74,17 +70,6 @@ namespace Tests.RemoteModule
                 Application.Idle -= idle;
             }
             return seen;
-        }
-
-        /// <summary>Clicks the menu item or button labelled label.</summary>
-        private static Action<Form> Press(string label)
-        {
-            return f =>
-            {
-                MenuItem item = (null == f.Menu) ? null : f.Menu.MenuItems.Cast<MenuItem>().FirstOrDefault(m => m.Text == label);
-                if (null != item) item.PerformClick();
-                else f.Controls.OfType<Button>().First(b => b.Text.Trim() == label).PerformClick();
-            };
         }
 
         /// <summary>Enters port into the ReConnectDialog's port box, then presses Retry.</summary>
@@ -104,11 +89,6 @@ namespace Tests.RemoteModule
             GC.SuppressFinalize(form);
             typeof(MainForm1).GetField("_myCom", Any).SetValue(form, port);
             return form;
-        }
-
-        private static object Call(object target, string method, params object[] args)
-        {
-            return target.GetType().GetMethod(method, Any).Invoke(target, args);
         }
 
         [Fact]
@@ -235,7 +215,7 @@ namespace Tests.RemoteModule
         {
             string folder = Path.Combine(Path.GetTempPath(), "sc-" + Path.GetRandomFileName()) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(folder);
-            WorkspaceManager.createNewConfiguration(folder + "Config.xml", folder + "Conversions.xml");
+            NewConfiguration(folder);
             using (SystemConfigDialog dlg = new SystemConfigDialog())
             {
                 Func<string, ComboBox> box = name => (ComboBox)typeof(SystemConfigDialog).GetField(name, Any).GetValue(dlg);

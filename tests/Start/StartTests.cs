@@ -1,11 +1,10 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Caltetix_Lib.Workspace.AppPrefs;
-using Caltetix_Lib.Workspace.Configuration;
 using Caltetix_Lib.Workspace.Manager;
 using GK_604_IRA;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests.Start
 {
@@ -15,14 +14,13 @@ namespace Tests.Start
     /// </summary>
     public class StartTests : IDisposable
     {
-        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
         private readonly string _appData;
 
         public StartTests()
         {
-            _appData = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            _appData = TempFolder("start-");
             Directory.CreateDirectory(_appData);
-            typeof(Program).GetField("_commonAppDataFolder", Private).SetValue(null, _appData);
+            UseAppData(_appData);
         }
 
         public void Dispose()
@@ -30,16 +28,9 @@ namespace Tests.Start
             Directory.Delete(_appData, true);
         }
 
-        private static Program NewProgram()
-        {
-            Program program = (Program)Activator.CreateInstance(typeof(Program), true);
-            typeof(Program).GetField("_program", Private).SetValue(null, program);
-            return program;
-        }
-
         private static bool LoadWorkspaceConfiguration(Program program)
         {
-            return (bool)typeof(Program).GetMethod("loadWorkspaceConfiguration", Private).Invoke(program, null);
+            return (bool)typeof(Program).GetMethod("loadWorkspaceConfiguration", Any).Invoke(program, null);
         }
 
         [Fact]
@@ -52,16 +43,9 @@ namespace Tests.Start
 
             // What the first-run workspace and probe library dialogs leave behind.
             WorkspaceManager mgr = first.WorkspaceMgr;
-            string wsFolder = Program.SharedWorkspacesFolder + "Site A";
-            WorkspaceConfig ws = new WorkspaceConfig("", "Site A", "", wsFolder, true);
-            ws.saveAsNewConfiguration(wsFolder);
-            mgr.AddWorkspace(ws);
+            AddWorkspace(mgr, "Site A");
             mgr.SetCurrentWorkspace("Site A");
-            string libFolder = Program.SharedProbeLibFolder + "Lib 1";
-            ProbeLibConfig lib = new ProbeLibConfig("", "Lib 1", "", libFolder, true);
-            lib.saveAsNewConfiguration(libFolder);
-            mgr.AddProbeLib(lib);
-            mgr.CurrentProbLib = lib;
+            mgr.CurrentProbLib = AddProbeLib(mgr, "Lib 1");
             mgr.Preferences.LastHoleId = "H1234";
             first.ExitApplication();
 
@@ -84,7 +68,7 @@ namespace Tests.Start
         [Fact]
         public void PreferencesKeepDefaultsUntilSetAndAreReadBackFromConfigXml()
         {
-            WorkspaceManager mgr = WorkspaceManager.createNewConfiguration(_appData + "Config.xml", _appData + "Conversions.xml");
+            WorkspaceManager mgr = NewConfiguration(_appData);
             Assert.Equal("", mgr.Preferences.LastComPort);
             Assert.Equal("Newest first", mgr.Preferences.GetPreference("exportPath", "Newest first"));
 

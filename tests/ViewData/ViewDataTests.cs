@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using Caltetix_Lib.Workspace.Configuration;
 using Caltetix_Lib.Workspace.Manager;
-using GK_604_IRA;
 using GK_604_IRA.View.Dialog;
 using GK_604_IRA.View.Graphs;
 using GK_604_IRA.View.Reports;
@@ -15,6 +14,7 @@ using GK_604_IRA.View.Tables;
 using GK_Lib.utils;
 using Mooseworks.GI;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests.ViewData
 {
@@ -27,25 +27,17 @@ namespace Tests.ViewData
     /// </summary>
     public class ViewDataTests : IDisposable
     {
-        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
         private static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "ViewData") + Path.DirectorySeparatorChar;
         private readonly string _temp;
 
         public ViewDataTests()
         {
-            _temp = Path.Combine(Path.GetTempPath(), "viewdata-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
-            WorkspaceManager mgr = WorkspaceManager.createNewConfiguration(_temp + "Config.xml", _temp + "Conversions.xml");
-            WorkspaceConfig ws = new WorkspaceConfig("", "WS", "", _temp + "WS", true);
-            ws.save();
-            mgr.AddWorkspace(ws);
-            ProjectConfig project = new ProjectConfig("");
-            project.Name = "Demo Project";
-            ws.addProject(project);
+            _temp = TempFolder("viewdata-");
+            WorkspaceManager mgr = NewConfiguration(_temp);
+            ProjectConfig project = AddProject(AddWorkspace(mgr, "WS", _temp + "WS"), "Demo Project");
             project.AddHole(Hole("H1", 2, 100, 30));
             project.AddHole(Hole("H2", 0.5, 50, 0));
-            Program program = (Program)Activator.CreateInstance(typeof(Program), true);
-            program.WorkspaceMgr = mgr;
-            typeof(Program).GetField("_program", Any).SetValue(null, program);
+            NewProgram().WorkspaceMgr = mgr;
         }
 
         public void Dispose()
@@ -76,11 +68,6 @@ namespace Tests.ViewData
                 if (f != null) return (T)f.GetValue(o);
             }
             throw new MissingFieldException(field);
-        }
-
-        private static object Call(object o, string method, params object[] args)
-        {
-            return o.GetType().GetMethod(method, Any).Invoke(o, args);
         }
 
         /// <summary>The grid's header texts and the rows of its bound list, fields joined by ','.</summary>
