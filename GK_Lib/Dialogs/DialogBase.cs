@@ -12,10 +12,11 @@ namespace GK_Lib.Dialogs
     {
         protected MainMenu mainMenu1;
         /// <summary>True on high-resolution (192 DPI) screens; selects the larger images.</summary>
-        protected bool _hiRes = GraphicUtils.HiRes;
+        protected bool _hiRes;
 
         public DialogBase()
         {
+            _hiRes = GraphicUtils.HiRes;
             mainMenu1 = new MainMenu();
             Menu = mainMenu1;
             StartPosition = FormStartPosition.CenterScreen;

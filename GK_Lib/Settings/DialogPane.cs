@@ -23,7 +23,7 @@ namespace GK_Lib.Settings
         protected int _xPad = 5;
         protected int _yPad = 5;
         /// <summary>True on high-resolution (192 DPI) screens; selects the larger images.</summary>
-        protected bool _hiRes = GraphicUtils.HiRes;
+        protected bool _hiRes;
         protected GroupingPanel _myPane;
         protected Label errorMessageLabel = new Label();
         protected ImageButton _nextBtn = new ImageButton(false, null);
@@ -36,6 +36,7 @@ namespace GK_Lib.Settings
 
         protected DialogPane()
         {
+            _hiRes = GraphicUtils.HiRes;
             errorMessageLabel.ForeColor = Color.Red;
             // Sized to its text: the pages size it to a control height, less than a line under Mono.
             errorMessageLabel.AutoSize = true;
