@@ -357,6 +357,19 @@ namespace Tests.Explorer
         }
 
         [Fact]
+        public void SortElements_TheChoiceAndTheExportFolderAreKeptApart()
+        {
+            Open();
+            _mgr.Preferences.SetPreference("exportPath", _temp);
+            Menu(_ws, "Oldest first");
+            _mgr.SavePreferences();
+            WorkspaceManager.initializeConfiguration(_temp + "Config.xml", "");
+            Assert.Equal(_temp, WorkspaceManager.getInstance().Preferences.GetPreference("exportPath", ""));
+            using (ProjectExplorer restarted = new ProjectExplorer(_ws, _lib, false))
+                Assert.Equal(-1, Get<int>(restarted, "_sortOrder"));
+        }
+
+        [Fact]
         public void Ids_AreNewForEachElementAndNameItsFolder()
         {
             ProjectConfig project = AddProject(_ws, "P");

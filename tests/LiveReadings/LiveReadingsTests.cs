@@ -77,14 +77,20 @@ namespace Tests.LiveReadings
             return new LiveReadingsProcessor(probePath, _hole.FullPath, _temp + "Config.xml", "9.9");
         }
 
-        /// <summary>Starts the stand-in with the probe's type on the saved port and connects.</summary>
-        private LiveReadingsProcessor Connect(string probePath, [CallerFilePath] string here = "")
+        /// <summary>Starts the stand-in with the probe's type on the port _temp + "rm".</summary>
+        private void StartDevice([CallerFilePath] string here = "")
         {
             Assert.Contains("libptymodem.so", Environment.GetEnvironmentVariable("LD_PRELOAD") ?? "");
             string start = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "../../stubs/remote-module/start.sh"));
             int type = (int)ProbeConfig.createFromConfiguration(_probe).Type;
             Process.Start(new ProcessStartInfo("sh", "\"" + start + "\" -p " + _temp + "rm -t " + type) { UseShellExecute = false }).WaitForExit();
             _device = int.Parse(File.ReadAllText(_temp + "rm.pid"));
+        }
+
+        /// <summary>Starts the stand-in and connects.</summary>
+        private LiveReadingsProcessor Connect(string probePath)
+        {
+            StartDevice();
             _lrp = New(probePath);
             // No window runs here: the processor then raises its events on its reading thread.
             SynchronizationContext.SetSynchronizationContext(null);
@@ -135,6 +141,18 @@ namespace Tests.LiveReadings
         }
 
         [Fact]
+        public void Start_OnAPortThatDoesNotAnswerAsksForAnotherAndStoresTheOneThatAnswers()
+        {
+            Open(ProbeType.Inclinometer, "LastComPort=" + _temp + "none");
+            Answering(() => Connect(_probe), f =>
+            {
+                f.Controls.OfType<TextBox>().First().Text = _temp + "rm";
+                Menu("Retry")(f);
+            });
+            Assert.Equal(_temp + "rm", WorkspaceManager.GetPreferences(_temp, "Config.xml").LastComPort);
+        }
+
+        [Fact]
         public void Start_AMissingOrOtherProbeEndsTheProgramAfterItsMessage()
         {
             Open(ProbeType.Inclinometer);
@@ -145,6 +163,25 @@ namespace Tests.LiveReadings
             Answering(() => missing = new GK_604D_LiveRdgs2.View.LiveReadings(_lib.FullPath + "S0/", _hole.FullPath, _temp + "Config.xml", ""), ok);
             Answering(() => mismatch = new GK_604D_LiveRdgs2.View.LiveReadings(other, _hole.FullPath, _temp + "Config.xml", ""), ok);
             Assert.True(missing.IsDisposed && mismatch.IsDisposed);
+        }
+
+        [Fact]
+        public void Exit_CancelAtTheSavePromptKeepsTheWindowConnectedWithKeysAndStability()
+        {
+            Open(ProbeType.Inclinometer);
+            StartDevice();
+            GK_604D_LiveRdgs2.View.LiveReadings form = new GK_604D_LiveRdgs2.View.LiveReadings(_probe, _hole.FullPath, _temp + "Config.xml", "9.9");
+            _lrp = Get<LiveReadingsProcessor>(form, "_lvp");
+            form.Show();
+            _lrp.RecordData();
+            Answering(() => form.Close(), Press("Cancel"));
+            HookKeys hook = Get<HookKeys>(form, "_hook");
+            Assert.False(form.IsDisposed);
+            Assert.Equal("Connected", Get<Label>(form, "labPrbStatus").Text);
+            Assert.Contains(hook, ((System.Collections.IList)typeof(Application).GetField("message_filters", Any).GetValue(null)).OfType<HookKeys>());
+            Assert.Contains(form, Get<Delegate>(_lrp, "AxesStabilityUpdateEvent").GetInvocationList().Select(d => d.Target));
+            hook.Stop();
+            form.Dispose();
         }
 
         [Fact]

@@ -72,7 +72,7 @@ namespace GK_604_IRA.View
             Name = "treeView1";
 
 
-            string x = WorkspaceManager.getInstance().Preferences.GetPreference("exportPath", "Newest first");
+            string x = WorkspaceManager.getInstance().Preferences.GetPreference("sortOrder", "Newest first");
             if (x == "Newest first")
                 _sortOrder = 1;
             else
@@ -560,9 +560,9 @@ namespace GK_604_IRA.View
             foreach (MenuItem mi in _mnuSortElements.MenuItems)
                 mi.Checked = false;
             ((MenuItem)sender).Checked = true;
-            // The sort choice is stored under the "exportPath" preference key, the same key the
+            // The sort choice is stored under the "sortOrder" preference key, the same key the
             // constructor reads it from.
-            WorkspaceManager.getInstance().Preferences.SetPreference("exportPath", "Newest first");
+            WorkspaceManager.getInstance().Preferences.SetPreference("sortOrder", "Newest first");
             _sortOrder = 1;
             // Both sort handlers assume a node is selected; _currentNodeSelection is dereferenced
             // without a null check.
@@ -574,7 +574,7 @@ namespace GK_604_IRA.View
             foreach (MenuItem mi in _mnuSortElements.MenuItems)
                 mi.Checked = false;
             ((MenuItem)sender).Checked = true;
-            WorkspaceManager.getInstance().Preferences.SetPreference("exportPath", "Oldest first");
+            WorkspaceManager.getInstance().Preferences.SetPreference("sortOrder", "Oldest first");
             _sortOrder = -1;
             RestoreTree(_currentWorkspaceConfig, (BaseConfigObject)_currentNodeSelection.Tag);
         }

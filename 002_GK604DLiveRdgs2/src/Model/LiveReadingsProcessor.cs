@@ -12,6 +12,7 @@ using Caltetix_Lib.Workspace.Configuration;
 using Caltetix_Lib.Workspace.Conversions;
 using Caltetix_Lib.Workspace.Manager;
 using GK_Lib.Connections;
+using GK_Lib.Dialogs;
 using GK_604D_LiveRdgs2.Properties;
 using GK_604D_LiveRdgs2.View;
 
@@ -41,7 +42,7 @@ namespace GK_604D_LiveRdgs2.Model
         private readonly string _configFile;
         private readonly string _version;
         private readonly string _projectName;
-        private readonly string _port;
+        private string _port;
         private readonly Preferences _prefs;
         private readonly int _filter;
         private readonly RemoteModuleConnection _rm;
@@ -115,8 +116,9 @@ namespace GK_604D_LiveRdgs2.Model
         public string Hist_B1_Plus_B2 { get { return Show(_hist.V[3] + _hist.V[4]); } }
 
         /// <summary>
-        /// Connects to the module on the saved port and starts the live readings. While connecting,
-        /// "connecting.txt" lies in the probe library folder. True when it failed (the caller closes).
+        /// Connects to the module on the saved port, or on the one given in ReConnectDialog, which is
+        /// then saved, and starts the live readings. While connecting, "connecting.txt" lies in the
+        /// probe library folder. True when it failed (the caller closes).
         /// </summary>
         public bool ConnectProbe()
         {
@@ -128,13 +130,28 @@ namespace GK_604D_LiveRdgs2.Model
             }
             string marker = ProbeLibPath + "connecting.txt";
             File.WriteAllText(marker, "");
-            _rm.StartProbeConnection();
-            File.Delete(marker);
-            if (_rm.RM_Status != ProbeStatus.CONNECTED || !_rm.ReadGages())
+            try
             {
-                MessageBox.Show("The remote module does not answer on port " + _port + ".", "Problem connecting to probe");
-                _rm.Close();
-                return true;
+                _rm.StartProbeConnection();
+                // Keep asking for a port, as the IRA does, until the module answers or the user gives up.
+                while (_rm.RM_Status != ProbeStatus.CONNECTED || !_rm.ReadGages())
+                {
+                    ReConnectDialog dlg = new ReConnectDialog(_port);
+                    if (dlg.ShowDialog() != DialogResult.Yes)
+                    {
+                        _rm.Close();
+                        return true;
+                    }
+                    _port = dlg.ComPort;
+                    _rm.StartProbeConnection(_port);
+                }
+                // The IRA rereads the port from this file when it is back in front.
+                _prefs.LastComPort = _port;
+                WorkspaceManager.SavePreferences("", _configFile, _prefs);
+            }
+            finally
+            {
+                File.Delete(marker);
             }
             _a = _rm.GageA;
             _b = _rm.GageB;

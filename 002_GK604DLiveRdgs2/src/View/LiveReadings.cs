@@ -351,7 +351,7 @@ namespace GK_604D_LiveRdgs2.View
             Controls.Add(_errorMessage);
             _errorMessage.Font = new Font("Tahoma", 9.0f, FontStyle.Regular);
             _errorMessage.ForeColor = Color.Red;
-            _errorMessage.Size = new Size(Width - 2 * padX, ScaleY(14));
+            _errorMessage.Size = new Size(Width - 2 * padX, ScaleY(16)); // a 9-pt line as Mono draws it
             _errorMessage.Location = new Point(_pad, _liveDataPane.Bottom + ScaleY(2));
             _errorMessage.Text = "Auto record mode is enabled.";
             // The auto-record message and the play button show only when auto record is ON at
@@ -910,11 +910,14 @@ namespace GK_604D_LiveRdgs2.View
                 {
                     Program.Log.Debug("No saving desired!");
                     // Cancel in the save prompt keeps the form open, so everything paused above is
-                    // restored: recording is allowed again and Activated is hooked back. The
-                    // keyboard hook and the stability event stay detached after this point.
+                    // restored: recording is allowed again, Activated, the keyboard hook and the
+                    // stability event are hooked back, and the status shows connected again.
                     e.Cancel = true;
                     _opening = false;
                     Activated += new EventHandler(LiveReadings_Activated);
+                    _hook.Start();
+                    _lvp.AxesStabilityUpdateEvent += new UpdateAxesStabilityEvent(UpdateStabilityEvent);
+                    labPrbStatus.Text = "Connected";
                     return;
                 }
                 else if (saved == true)

@@ -75,6 +75,16 @@ namespace Caltetix_Lib.Workspace.Manager
             return new Preferences(config == null ? null : config.Element("Preferences"));
         }
 
+        /// <summary>Writes prefs into folder + fileName in place of the preferences stored there.</summary>
+        public static void SavePreferences(string folder, string fileName, Preferences prefs)
+        {
+            string file = Path.Combine(folder, fileName);
+            XElement config = Read(file) ?? new XElement("Config");
+            config.SetElementValue("Preferences", null);
+            config.Add(prefs.ToXml());
+            Write(config, file);
+        }
+
         /// <summary>The known probe libraries, in the order they were added.</summary>
         public List<ProbeLibConfig> ProbeLibrarys { get; } = new List<ProbeLibConfig>();
         public Preferences Preferences { get; }

@@ -1,9 +1,8 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using GK_Lib.Dialogs;
 
-namespace GK_604_IRA.View.Utils
+namespace GK_Lib.Dialogs
 {
     /// <summary>
     /// Asks for another serial port while the remote module does not answer. Retry returns Yes with
