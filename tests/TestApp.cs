@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -6,6 +7,7 @@ using System.Windows.Forms;
 using Caltetix_Lib.Workspace.Configuration;
 using Caltetix_Lib.Workspace.Manager;
 using GK_604_IRA;
+using Xunit;
 
 namespace Tests
 {
@@ -77,6 +79,45 @@ namespace Tests
             return hole;
         }
 
+        /// <summary>
+        /// The form whose modal loop runs now (Mono keeps it in the thread's context): a form that was
+        /// answered stays there until its loop ends, so the form under it is not answered too early.
+        /// </summary>
+        private static Form Waiting()
+        {
+            Type thread = typeof(Application).GetNestedType("MWFThread", Any);
+            object context = thread.GetProperty("Context", Any).GetValue(thread.GetProperty("Current", Any).GetValue(null));
+            return context == null ? null : ((ApplicationContext)context).MainForm;
+        }
+
+        /// <summary>
+        /// Runs run, answering each modal form it shows with the next answer; returns each form's
+        /// message (a message box's text, else its title). A form beyond the answers is cancelled.
+        /// </summary>
+        internal static List<string> Answering(Action run, params Action<Form>[] answers)
+        {
+            List<string> seen = new List<string>();
+            EventHandler idle = (s, e) =>
+            {
+                Form top = Waiting();
+                if (top == null || !top.Visible || top.DialogResult != DialogResult.None) return;
+                seen.Add(IsMessageBox(top, out string msg) ? msg : top.Text);
+                if (seen.Count > answers.Length) top.DialogResult = DialogResult.Cancel;
+                else answers[seen.Count - 1](top);
+            };
+            Application.Idle += idle;
+            try
+            {
+                run();
+            }
+            finally
+            {
+                Application.Idle -= idle;
+            }
+            Assert.True(seen.Count <= answers.Length, "unanswered: " + string.Join(" | ", seen));
+            return seen;
+        }
+
         /// <summary>Whether f is Mono's message box form, which keeps its message in "msgbox_text".</summary>
         internal static bool IsMessageBox(Form f, out string text)
         {
@@ -93,6 +134,16 @@ namespace Tests
         internal static object Call(object o, string method, params object[] args)
         {
             return o.GetType().GetMethod(method, Any).Invoke(o, args);
+        }
+
+        /// <summary>Types text into a selection dialog's field and presses Select.</summary>
+        internal static Action<Form> Fill(string text)
+        {
+            return f =>
+            {
+                f.Controls.OfType<TextBox>().First().Text = text;
+                Press("Select")(f);
+            };
         }
 
         /// <summary>Clicks the menu item or button labelled label.</summary>

@@ -136,9 +136,9 @@ namespace GK_604_IRA
         /// <summary>
         /// Builds the explorer title and tree below the logo. A missing workspace or probe library
         /// first forces the user to pick one; the splash is closed before so the dialog is
-        /// not hidden behind it.
+        /// not hidden behind it. The workspace picked here is handed back through config.
         /// </summary>
-        private void CreateProjectExplorer(WorkspaceConfig config)
+        private void CreateProjectExplorer(ref WorkspaceConfig config)
         {
             //Add Logo Bitmap
             GraphicUtils.SetImage(ref this.pictureBox2, (Bitmap)MyResources.GetImage("IMG_Caltetix_Logo"));
@@ -339,13 +339,15 @@ namespace GK_604_IRA
             this.Controls.Add(lblPrb);
             lblPrb.Height = this.ScaleY(15);
             // Label width is measured from its text so the value label can start right after it.
-            lblPrb.Width = (int)(this.CreateGraphics().MeasureString(lblPrb.Text, this.Font).Width);
+            // One Graphics measures the three labels and is released after the last.
+            Graphics g = this.CreateGraphics();
+            lblPrb.Width = (int)(g.MeasureString(lblPrb.Text, this.Font).Width);
 
             System.Windows.Forms.Label lblHole = new System.Windows.Forms.Label();
             lblHole.Text = "Hole: ";
             this.Controls.Add(lblHole);
             lblHole.Height = this.ScaleY(15);
-            lblHole.Width = (int)(this.CreateGraphics().MeasureString(lblHole.Text, this.Font).Width);
+            lblHole.Width = (int)(g.MeasureString(lblHole.Text, this.Font).Width);
 
             this._currentPrbName.Height = this.ScaleY(15);
             this._currentPrbName.Width = this.Width / 2 - (lblPrb.Width + this.ScaleX(5));
@@ -355,7 +357,7 @@ namespace GK_604_IRA
 
             //Initializes project explorer...
             WorkspaceConfig config = Program.Instance.WorkspaceMgr.CurrentWorkspace;
-            if (Program.Instance.WorkspaceLoaded) this.CreateProjectExplorer(config);
+            if (Program.Instance.WorkspaceLoaded) this.CreateProjectExplorer(ref config);
 
 
             lblPrb.Location = new System.Drawing.Point(this.ScaleX(5), (this._projectExplorer.Bottom + (this._pad / 2)));
@@ -410,7 +412,8 @@ namespace GK_604_IRA
             this.Controls.Add(lblStatus);
             lblStatus.Location = new System.Drawing.Point(this.ScaleX(5), lblPrb.Bottom);
             lblStatus.Height = this.ScaleY(15);
-            lblStatus.Width = (int)(this.CreateGraphics().MeasureString(lblStatus.Text, this.Font).Width);
+            lblStatus.Width = (int)(g.MeasureString(lblStatus.Text, this.Font).Width);
+            g.Dispose();
             lblStatus.ForeColor = System.Drawing.Color.FromArgb(255, System.Drawing.Color.FromArgb(103375));
 
 
@@ -536,7 +539,12 @@ namespace GK_604_IRA
             while (rm.RM_Status != ProbeStatus.CONNECTED || !rm.IsConnected)
             {
                 ReConnectDialog dlg = new ReConnectDialog(this._myCom);
-                if (dlg.ShowDialog() != DialogResult.Yes) return null;
+                if (dlg.ShowDialog() != DialogResult.Yes)
+                {
+                    // The connection started above is closed, so its port is released.
+                    rm.Close();
+                    return null;
+                }
                 this._myCom = dlg.ComPort;
                 rm.StartProbeConnection(this._myCom);
             }
@@ -799,10 +807,9 @@ namespace GK_604_IRA
                             probeVer = rm.ProbeResponse.Trim();
                             // Keeps at most two digits after the decimal point. Example: "23.4567"
                             // has '.' at 2, so the cut is at 5, giving "23.45". With no '.'
-                            // IndexOf gives -1, so the cut is at 2 and only the first two
-                            // characters remain.
+                            // IndexOf gives -1 and the whole reply is kept.
                             i = probeVer.IndexOf('.');
-                            i = Math.Min(i + 3, probeVer.Length);
+                            i = (0 > i) ? i : Math.Min(i + 3, probeVer.Length);
                             probeVer = (0 > i) ? probeVer : probeVer.Substring(0, i);
                             buf.Append("\nProbe temperature: \n\t").Append(probeVer).Append(" °C")
                                 .Append("\nProbe serial number: \n\t").Append(rm.SerialNumber)
@@ -937,9 +944,10 @@ namespace GK_604_IRA
                     {
                         WorkspaceManager.getInstance().addProject(prj);
                     }
-                    catch (CaltetixConfigurationException)
+                    catch (CaltetixConfigurationException ex)
                     {
-                        // A failure adding the project ends the import silently.
+                        // A failure adding the project is shown and ends the import.
+                        MessageBox.Show("Configuration Error: " + ex.Message, "Hole import problem");
                         return;
                     }
                 }
@@ -1036,6 +1044,7 @@ namespace GK_604_IRA
             ofd.Dispose();
 
             //If there are any probe libraries, let's check with the user that they want to switch over from the current one?
+            //With none current, the import goes on without asking.
             if (null != wrkSpcMgr.CurrentProbLib)
             {
                 DialogResult result = MessageBox.Show("Do you want to make the new probe library the current one?", "Switch probe library",
@@ -1043,21 +1052,21 @@ namespace GK_604_IRA
                     MessageBoxIcon.Question,
                     MessageBoxDefaultButton.Button1);
                 if (result == DialogResult.Yes) promptUserSwitch = true;
-                //Let GK_Table import from XML and display results..
-                ImportExport impExp = new ImportExport(wrkSpcMgr, "", importFile);
-                if (!impExp.ImportProbeLibrary(promptUserSwitch,
-                        Program.SharedProbeLibFolder))
-                {
-                    MessageBox.Show(impExp.ErrorMessage, "Probe library import problem",
-                    MessageBoxButtons.OK,
-                    MessageBoxIcon.Exclamation,
-                    MessageBoxDefaultButton.Button1);
-                }
-                else
-                {
-                    WorkspaceConfig workspace = wrkSpcMgr.CurrentWorkspace;
-                    this._projectExplorer.RestoreTree(workspace, wrkSpcMgr.CurrentProbLib);          //Start the treeview over from first root refreshing to ensure consistency...
-                }
+            }
+            //Let GK_Table import from XML and display results..
+            ImportExport impExp = new ImportExport(wrkSpcMgr, "", importFile);
+            if (!impExp.ImportProbeLibrary(promptUserSwitch,
+                    Program.SharedProbeLibFolder))
+            {
+                MessageBox.Show(impExp.ErrorMessage, "Probe library import problem",
+                MessageBoxButtons.OK,
+                MessageBoxIcon.Exclamation,
+                MessageBoxDefaultButton.Button1);
+            }
+            else
+            {
+                WorkspaceConfig workspace = wrkSpcMgr.CurrentWorkspace;
+                this._projectExplorer.RestoreTree(workspace, wrkSpcMgr.CurrentProbLib);          //Start the treeview over from first root refreshing to ensure consistency...
             }
         }
 
@@ -1126,7 +1135,7 @@ namespace GK_604_IRA
                         HoleConfig h = p.FindHole(holeId);
                         if (null != h)
                         {
-                            this._currentHole = h;
+                            this.CurrentHole = h;
                             exportPath = h.FullPath + "data\\";
                             break;  
                         }

@@ -61,10 +61,11 @@ namespace GK_604_IRA
                             Splash.CloseSplash();
                             _workspaceLoaded = ShowWorkspaceSelection(true);
                         }
-                        // This check runs even after a workspace was just chosen or set, so a
-                        // missing probe library still prompts; its result overwrites the workspace
-                        // result, so cancelling here leaves the load marked failed.
-                        if (WorkspaceMgr.ProbeLibrarys == null || WorkspaceMgr.ProbeLibrarys.Count == 0)
+                        // This check runs after a workspace was just chosen or set, so a missing
+                        // probe library still prompts; its result overwrites the workspace result,
+                        // so cancelling here leaves the load marked failed. A cancelled workspace
+                        // choice ends the load before it.
+                        if (_workspaceLoaded && (WorkspaceMgr.ProbeLibrarys == null || WorkspaceMgr.ProbeLibrarys.Count == 0))
                         {
                             Splash.CloseSplash();
                             _workspaceLoaded = ShowProbeLibSelection(true);
@@ -74,6 +75,7 @@ namespace GK_604_IRA
                 catch (Exception ex        )
                 {
                     Log.Debug("Exception in 'Program' constructor: " + ex.Message);
+                    Splash.CloseSplash();
                     MessageBox.Show("Problems Initializing Workspace: " + ex.Message, "Initialization error");
                     // Setting this flag makes Main skip both the "Problem loading workspace"
                     // message and the main window, so the application simply ends.

@@ -118,12 +118,13 @@ namespace GK_604_IRA
             {
                 if (components != null)
                 {
-                    if (pictureBox1.Image != null) pictureBox1.Image.Dispose();
                     components.Dispose();
-                    _timer1.Tick -= new EventHandler(_timer1_Tick);
-                    Load -= new EventHandler(Splash_Load);
-                    _timer1.Dispose();
                 }
+                // The timer and the logo are not in components, so they are released here.
+                if (pictureBox1.Image != null) pictureBox1.Image.Dispose();
+                _timer1.Tick -= new EventHandler(_timer1_Tick);
+                Load -= new EventHandler(Splash_Load);
+                _timer1.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -91,61 +91,12 @@ namespace Tests.Explorer
             return node.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
         }
 
-        /// <summary>
-        /// The form whose modal loop runs now (Mono keeps it in the thread's context): a form that was
-        /// answered stays there until its loop ends, so the form under it is not answered too early.
-        /// </summary>
-        private static Form Waiting()
-        {
-            Type thread = typeof(Application).GetNestedType("MWFThread", Any);
-            object context = thread.GetProperty("Context", Any).GetValue(thread.GetProperty("Current", Any).GetValue(null));
-            return context == null ? null : ((ApplicationContext)context).MainForm;
-        }
-
-        /// <summary>
-        /// Runs run, answering each modal form it shows with the next answer; returns each form's
-        /// message (a message box's text, else its title). A form beyond the answers is cancelled.
-        /// </summary>
-        private List<string> Answering(Action run, params Action<Form>[] answers)
-        {
-            List<string> seen = new List<string>();
-            EventHandler idle = (s, e) =>
-            {
-                Form top = Waiting();
-                if (top == null || !top.Visible || top.DialogResult != DialogResult.None) return;
-                seen.Add(IsMessageBox(top, out string msg) ? msg : top.Text);
-                if (seen.Count > answers.Length) top.DialogResult = DialogResult.Cancel;
-                else answers[seen.Count - 1](top);
-            };
-            Application.Idle += idle;
-            try
-            {
-                run();
-            }
-            finally
-            {
-                Application.Idle -= idle;
-            }
-            Assert.True(seen.Count <= answers.Length, "unanswered: " + string.Join(" | ", seen));
-            return seen;
-        }
-
         /// <summary>Selects element's node and clicks the context menu item, answering as Answering.</summary>
         private List<string> Menu(object element, string item, params Action<Form>[] answers)
         {
             _pe.SelectedNode = Node(element);
             return Answering(() => _pe.ContextMenu.MenuItems.Cast<MenuItem>().SelectMany(m => new[] { m }.Concat(m.MenuItems.Cast<MenuItem>()))
                 .First(m => m.Text == item).PerformClick(), answers);
-        }
-
-        /// <summary>Types text into a selection dialog's field and presses Select.</summary>
-        private static Action<Form> Fill(string text)
-        {
-            return f =>
-            {
-                f.Controls.OfType<TextBox>().First().Text = text;
-                Press("Select")(f);
-            };
         }
 
         /// <summary>Sets the name field of a properties dialog and saves.</summary>
@@ -165,6 +116,15 @@ namespace Tests.Explorer
             Set(pane, "_nameField", name);
             Set(pane, "_probeName", probe);
             Set(pane, "_units", units);
+        }
+
+        [Fact]
+        public void Start_WithNoCurrentWorkspaceTheOnePickedIsShown()
+        {
+            typeof(WorkspaceManager).GetField("_currentWorkspace", Any).SetValue(_mgr, null);
+            Answering(Open, Fill("WS"));
+            Assert.Same(_ws, _pe.CurrentWorkspaceConfig);
+            Assert.Equal("Workspace: WS", _pe.Nodes[1].Text);
         }
 
         [Fact]
@@ -223,6 +183,11 @@ namespace Tests.Explorer
             WorkspaceManager restarted = WorkspaceManager.initializeConfiguration(_temp + "Config.xml", "");
             Assert.Equal("WSX", restarted.CurrentWorkspace.Name);
             Assert.Equal("LibX", restarted.CurrentProbLib.Name);
+            // A library file that cannot be written is told and keeps the dialog open.
+            File.Delete(_lib.FullPath + ".prblib");
+            Directory.CreateDirectory(_lib.FullPath + ".prblib");
+            List<string> seen = Menu(_lib, "Edit Settings", Rename("LibY"), Press("OK"), Press("Cancel"));
+            Assert.StartsWith("Configuration Error: ", seen[1]);
         }
 
         [Fact]
@@ -244,6 +209,7 @@ namespace Tests.Explorer
             Open();
             double meters = 0;
             string feet = "";
+            bool refused = false;
             List<string> seen = Menu(project, "Add Hole",
                 f => { General(f, "H", "none", "meters"); Press("Save")(f); }, Press("OK"),
                 f => { General(f, "H", "T", "meters"); meters = Get<HoleConfig>(f, "_hole").Increment; Press("Save")(f); }, Press("OK"),
@@ -254,6 +220,10 @@ namespace Tests.Explorer
                     Control pane = Get<Control>(f, "_holePane");
                     feet = Get<TextBox>(pane, "_increment").Text;
                     Set(pane, "_initialDepth", "10");
+                    Set(pane, "_increment", "two");
+                    Press("Save")(f);
+                    refused = Get<Label>(pane, "errorMessageLabel").Visible && Get<HoleConfig>(f, "_hole").InitialDepth != 10 && !f.IsDisposed;
+                    Set(pane, "_increment", "2");
                     Set(pane, "_startingElev", "100");
                     Set(pane, "_angleAzimuth", "45");
                     Press("Save")(f);
@@ -262,6 +232,7 @@ namespace Tests.Explorer
             Assert.StartsWith("Probe units do not match Hole units!", seen[3]);
             Assert.Equal(0.5, meters);
             Assert.Equal("2", feet);
+            Assert.True(refused);
             HoleConfig hole = HoleConfig.createFromConfiguration(project.Holes.Single().FullPath);
             Assert.Equal(new object[] { "H", tilt.Id, UnitType.UnitTypes.ENGLISH, 10.0, 2.0, 100.0, 45.0 },
                 new object[] { hole.Name, hole.ProbeID, hole.InputUnits, hole.InitialDepth, hole.Increment, hole.TopElevation, hole.AzimuthAngle });
@@ -292,6 +263,15 @@ namespace Tests.Explorer
             List<string> seen = Menu(_lib.Probes[0], "Edit Settings", f => { Set(f, "_gageCmdAField", "A2"); Press("Save")(f); }, Press("No"), Press("OK"));
             Assert.StartsWith("Is probe, \"T2\", connected to the Remote Module", seen[1]);
             Assert.Equal("A2", ProbeConfig.createFromConfiguration(probe.FullPath).GageCommandA);
+        }
+
+        [Fact]
+        public void ExportHole_WithNoHoleInAnyProjectSaysSoAndEnds()
+        {
+            AddProject(_ws, "P");
+            Open();
+            List<string> seen = Answering(() => Call(_form, "menuFileExportHole_Click", null, EventArgs.Empty), Press("OK"), Press("OK"));
+            Assert.Equal(new[] { "No Holes found!!", "No Hole for export was selected." }, seen);
         }
 
         [Fact]

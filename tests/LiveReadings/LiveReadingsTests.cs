@@ -259,6 +259,26 @@ namespace Tests.LiveReadings
         }
 
         [Fact]
+        public void TempData_TheEnterThatAnswersItsPromptRecordsNothing()
+        {
+            Open(ProbeType.Inclinometer);
+            StartDevice();
+            New(_probe).CreateTempFile();
+            Message enter = Message.Create(IntPtr.Zero, 0x100, (IntPtr)Keys.Return, (IntPtr)(28 << 16 | 1));
+            GK_604D_LiveRdgs2.View.LiveReadings form = null;
+            Answering(() => form = new GK_604D_LiveRdgs2.View.LiveReadings(_probe, _hole.FullPath, _temp + "Config.xml", "9.9"), f =>
+            {
+                // The key reaches the program's hook while the prompt is up.
+                ((System.Collections.IList)typeof(Application).GetField("message_filters", Any).GetValue(null)).OfType<HookKeys>().Last().PreFilterMessage(ref enter);
+                Press("No")(f);
+            }, Press("No"));
+            _lrp = Get<LiveReadingsProcessor>(form, "_lvp");
+            Assert.False(_lrp.DataRecorded);
+            Get<HookKeys>(form, "_hook").Stop();
+            form.Dispose();
+        }
+
+        [Fact]
         public void Saving_WritesASurveyThatFileDataReadsFinishedAsThePreferenceSays()
         {
             Open(ProbeType.Inclinometer, "SurveyComplete=NaN(s)");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Caltetix_Lib.Workspace.AppPrefs;
 using Caltetix_Lib.Workspace.Manager;
@@ -57,6 +58,15 @@ namespace Tests.Start
             Assert.Equal("Site A", second.WorkspaceMgr.CurrentWorkspace.Name);
             Assert.Equal("Lib 1", second.WorkspaceMgr.CurrentProbLib.Name);
             Assert.Equal("H1234", second.WorkspaceMgr.Preferences.LastHoleId);
+        }
+
+        [Fact]
+        public void FirstRunWithTheWorkspaceChoiceCancelledEndsTheLoadWithoutAskingForALibrary()
+        {
+            Program program = NewProgram();
+            List<string> seen = Answering(program.LoadConfigurations, Press("Cancel"), Fill("Lib 1"), Press("Select"));
+            Assert.Single(seen);
+            Assert.False(program.WorkspaceLoaded);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Caltetix_Lib.Workspace.Configuration;
@@ -109,6 +110,14 @@ namespace Tests.ViewData
             Assert.Equal(2, tilt.Readings);
             Assert.Equal(new float[] { 0.0047f }, new[] { tilt.BplusVals[1] });
             Assert.Throws<FormatException>(() => File("H1_003.gkn"));
+            // The rejected file is closed again.
+            using (new FileStream(Data + "H1_003.gkn", FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+            // Compass rows without a value are skipped, and a compass file may hold no rows.
+            string head = string.Join("\n", System.IO.File.ReadAllLines(Data + "H1_Compass001.gkn").Take(10)) + "\n";
+            System.IO.File.WriteAllText(_temp + "H1_Compass002.gkn", head + "6.0,123.4\n\n4.0\n2.0,125.0\n");
+            System.IO.File.WriteAllText(_temp + "H1_Compass003.gkn", head);
+            Assert.Equal(new float[] { 6, 2 }, new FileData(_temp + "H1_Compass002.gkn").Levels);
+            Assert.Equal(0, new FileData(_temp + "H1_Compass003.gkn").Readings);
         }
 
         [Fact]
@@ -284,20 +293,36 @@ namespace Tests.ViewData
             }
         }
 
+        /// <summary>Answers the file dialog by typing path into its file name box and opening it.</summary>
+        private static Action<Form> Pick(string path)
+        {
+            return f =>
+            {
+                Label caption = f.Controls.OfType<Label>().First(l => l.Text == "File name:");
+                f.Controls.OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).OrderBy(c => Math.Abs(c.Top - caption.Top)).First().Text = path;
+                Press("Open")(f);
+            };
+        }
+
         [Fact]
         public void OptionsRefuseOtherFilesAndKeepBothFilesWhenTheDeflectionAxisChanges()
         {
             using (ViewOptionsSelector selector = new ViewOptionsSelector(Data))
             {
                 ComboBox views = Get<ComboBox>(selector, "comboViewOptions");
+                MenuItem menu = Get<MenuItem>(selector, "menuOptions");
                 Assert.False((bool)Call(selector, "FileSelectionCheck", Data + "H1_notes.txt", 0, false));
                 views.SelectedIndex = 3;
+                // The second file alone leaves the menu off.
+                Answering(() => Call(selector, "btnSelectFile2_Click", null, EventArgs.Empty), Pick(Data + "H1_002.gkn"));
+                Assert.False(menu.Enabled);
                 Call(selector, "FileSelectionCheck", Data + "H1_001.gkn", 3, false);
-                typeof(ViewOptionsSelector).GetField("_file2", Any).SetValue(selector, File("H1_002.gkn"));
-                Get<TextBox>(selector, "txbFile2").Text = Data + "H1_002.gkn";
                 views.SelectedIndex = 4;
                 Assert.Equal("H1_001.gkn", Get<FileData>(selector, "_file1").Name);
-                Assert.True(Get<MenuItem>(selector, "menuOptions").Enabled);
+                Assert.True(menu.Enabled);
+                // The menu itself only opens; View shows the report.
+                Assert.Empty(Answering(menu.PerformClick));
+                Assert.Single(Answering(Get<MenuItem>(selector, "menuView").PerformClick, f => f.DialogResult = DialogResult.Cancel));
                 // The raw report takes its level unit from the units box, which follows the file.
                 views.SelectedIndex = 0;
                 Call(selector, "FileSelectionCheck", Data + "H2_001.gkn", 0, false);

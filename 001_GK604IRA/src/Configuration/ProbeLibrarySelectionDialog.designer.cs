@@ -321,6 +321,7 @@ namespace GK_604_IRA.Configuration
 								Cursor.Current = Cursors.Default;
 								this.DialogResult = DialogResult.Cancel;
 								this.Close();
+								return;
 							}
 						}
 						if(null == this._probeLibNameList)

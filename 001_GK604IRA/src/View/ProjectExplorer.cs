@@ -270,13 +270,12 @@ namespace GK_604_IRA.View
                                 if (Directory.Exists(destFolderName))
                                     Directory.Delete(destFolderName, true);
                                 Directory.Move(sourceFolderName, destFolderName);
-                            }
-                            // This check runs even when the parent refused the delete, so the main
-                            // form can lose its current hole while the project is still shown.
-                            if (((ProjectConfig)bco).Holes.Contains(Program.MainForm.CurrentHole))
-                            {
-                                Program.MainForm.CurrentHole = null;
-                                Program.MainForm.CurrentProbe = null;
+                                // Only a deleted project takes the main form's current hole along.
+                                if (((ProjectConfig)bco).Holes.Contains(Program.MainForm.CurrentHole))
+                                {
+                                    Program.MainForm.CurrentHole = null;
+                                    Program.MainForm.CurrentProbe = null;
+                                }
                             }
                             break;
                         case ConfigurationType.PROBE:
@@ -296,13 +295,13 @@ namespace GK_604_IRA.View
                                 if (Directory.Exists(destFolderName))
                                     Directory.Delete(destFolderName, true);
                                 Directory.Move(sourceFolderName, destFolderName);
+                                // The probe is matched by Id captured before deletion, because the
+                                // config object itself may no longer be reachable through the library
+                                // afterwards.
+                                if (Program.MainForm.CurrentProbe != null && 
+                                    Program.MainForm.CurrentProbe.Id == deletedConfigId)
+                                    Program.MainForm.CurrentProbe = null;
                             }
-                            // The probe is matched by Id captured before deletion, because the
-                            // config object itself may no longer be reachable through the library
-                            // afterwards.
-                            if (Program.MainForm.CurrentProbe != null && 
-                                Program.MainForm.CurrentProbe.Id == deletedConfigId)
-                                Program.MainForm.CurrentProbe = null;
                             break;
                         case ConfigurationType.HOLE:
                             if (((BaseConfigObject)parentNode.Tag).delete(bco))
@@ -319,10 +318,10 @@ namespace GK_604_IRA.View
                                 if (Directory.Exists(destFolderName))
                                     Directory.Delete(destFolderName, true);
                                 Directory.Move(sourceFolderName, destFolderName);
+                                if (Program.MainForm.CurrentHole != null && 
+                                    Program.MainForm.CurrentHole.Id == deletedConfigId)
+                                    Program.MainForm.CurrentHole = null;
                             }
-                            if (Program.MainForm.CurrentHole != null && 
-                                Program.MainForm.CurrentHole.Id == deletedConfigId)
-                                Program.MainForm.CurrentHole = null;
                             break;
                     }
                     break;
@@ -362,9 +361,9 @@ namespace GK_604_IRA.View
             this.Nodes.Add("Probe Library: " + parentProbeLib.Name);
             this.Nodes[PROBES].ImageIndex = (int)ExplorerImageList.WRKSPC_CLOSED;
             this.Nodes[PROBES].Tag = parentProbeLib;
-            // This handler is attached again on every redraw, and InitializeTreeView attaches it
-            // once more, so collapse events reach it several times; the handler only sets state,
-            // so repeats do not change the result.
+            // The handler attached by the previous redraw is taken off first, so redraws do not
+            // pile up handlers on top of the one InitializeTreeView attaches.
+            this.AfterCollapse -= new TreeViewEventHandler(ProjectExplorer_AfterCollapse);
             this.AfterCollapse += new TreeViewEventHandler(ProjectExplorer_AfterCollapse);
 
             // Sorting is by creation date; a positive sort order means newest first and a negative

@@ -246,8 +246,10 @@ namespace GK_604D_LiveRdgs2.View
                 string promptView = "Would you like to view this data?";
                 
                 // First extract the name of the probe from the file path i.e.: TempData_<probe name>.gkn
-                int len = tempFile.ToLower().IndexOf(".gkn") - (tempFile.LastIndexOf('_') + 1);
-                string probeName = tempFile.Substring(tempFile.LastIndexOf('_') + 1, len);
+                // The name starts after "TempData_", so a name with '_' in it stays whole.
+                int start = tempFile.LastIndexOf("TempData_") + "TempData_".Length;
+                int len = tempFile.ToLower().IndexOf(".gkn") - start;
+                string probeName = tempFile.Substring(start, len);
                 DialogResult res = MessageBox.Show(
                     string.Format(message, probeName, promptView), "Temporary file data", 
                     MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
@@ -382,7 +384,8 @@ namespace GK_604D_LiveRdgs2.View
             labHoleName.Text = _lvp.Hole.Name;
             labProbeName.Text = _lvp.Probe != null ? _lvp.Probe.Name : "";
             labPrbStatus.Text = "Connected";
-            labPrbStatus.Width = (int)this.CreateGraphics().MeasureString(labPrbStatus.Text, this.Font).Width + ScaleX(5);
+            using (Graphics g = this.CreateGraphics())
+                labPrbStatus.Width = (int)g.MeasureString(labPrbStatus.Text, this.Font).Width + ScaleX(5);
             //-----------------------------------------------------
             labHoleName.Width = labPrbStatus.Width;
             labProbeName.Width = labPrbStatus.Width;
@@ -452,12 +455,14 @@ namespace GK_604D_LiveRdgs2.View
             _histB1plusB2.Text = "B1+B2:";
             Controls.AddRange(new Control[] { _historyPane });
 
-            _historyA1.Size = new Size((int)this.CreateGraphics().MeasureString(_historyA1.Text, this.Font).Width + ScaleX(2), h);
-            _historyA2.Size = new Size((int)this.CreateGraphics().MeasureString(_historyA2.Text, this.Font).Width + ScaleX(2), h);
-            _historyB1.Size = new Size((int)this.CreateGraphics().MeasureString(_historyB1.Text, this.Font).Width + ScaleX(2), h);
-            _historyB2.Size = new Size((int)this.CreateGraphics().MeasureString(_historyB2.Text, this.Font).Width + ScaleX(2), h);
-            _histA1plusA2.Size = new Size((int)this.CreateGraphics().MeasureString(_histA1plusA2.Text, this.Font).Width + ScaleX(2), h);
-            _histB1plusB2.Size = new Size((int)this.CreateGraphics().MeasureString(_histB1plusB2.Text, this.Font).Width + ScaleX(2), h);
+            // One Graphics measures the labels of this pane and is released after the last.
+            Graphics g = this.CreateGraphics();
+            _historyA1.Size = new Size((int)g.MeasureString(_historyA1.Text, this.Font).Width + ScaleX(2), h);
+            _historyA2.Size = new Size((int)g.MeasureString(_historyA2.Text, this.Font).Width + ScaleX(2), h);
+            _historyB1.Size = new Size((int)g.MeasureString(_historyB1.Text, this.Font).Width + ScaleX(2), h);
+            _historyB2.Size = new Size((int)g.MeasureString(_historyB2.Text, this.Font).Width + ScaleX(2), h);
+            _histA1plusA2.Size = new Size((int)g.MeasureString(_histA1plusA2.Text, this.Font).Width + ScaleX(2), h);
+            _histB1plusB2.Size = new Size((int)g.MeasureString(_histB1plusB2.Text, this.Font).Width + ScaleX(2), h);
 
             _historyA1.TextAlign = ContentAlignment.MiddleLeft;
             _historyA2.TextAlign = ContentAlignment.MiddleLeft;
@@ -492,7 +497,8 @@ namespace GK_604D_LiveRdgs2.View
 
             // Value labels are sized to fit five digits and start as a single space, so they keep
             // their height before the bindings fill them.
-            int valWidth = (int)this.CreateGraphics().MeasureString("00000", this.Font).Width + ScaleX(2);
+            int valWidth = (int)g.MeasureString("00000", this.Font).Width + ScaleX(2);
+            g.Dispose();
             _histA1_val.Text = " ";
             _histA2_val.Text = " ";
             _histB1_val.Text = " ";
@@ -521,7 +527,9 @@ namespace GK_604D_LiveRdgs2.View
 
             // Adjust to compact screens...
             string txt = "Level:";
-            int labWidth = (int)this.CreateGraphics().MeasureString(txt, this.Font).Width + ScaleX(2);
+            // One Graphics measures the labels of this pane and is released after the last.
+            Graphics g = this.CreateGraphics();
+            int labWidth = (int)g.MeasureString(txt, this.Font).Width + ScaleX(2);
 
             Label lb1 = new Label { Text = txt, Width = labWidth, Height = h, TextAlign = ContentAlignment.MiddleLeft };
             // Layout is in scaled pad units; padY * 11 / 2 uses integer division, e.g. 5 * 11 / 2
@@ -530,7 +538,7 @@ namespace GK_604D_LiveRdgs2.View
             Label lb1Ref = lb1;
             _liveDataPane.Controls.Add(lb1Ref);
 
-            labWidth = (int)this.CreateGraphics().MeasureString("Heading:", this.Font).Width + ScaleX(2);
+            labWidth = (int)g.MeasureString("Heading:", this.Font).Width + ScaleX(2);
             Label lb2 = new Label
             {
                 Text = "A:",
@@ -560,9 +568,10 @@ namespace GK_604D_LiveRdgs2.View
             {
                 Text = txt,
                 TextAlign = ContentAlignment.TopLeft,
-                Width = (int)this.CreateGraphics().MeasureString(txt, this.Font).Width + ScaleX(2),
+                Width = (int)g.MeasureString(txt, this.Font).Width + ScaleX(2),
                 Height = h
             };
+            g.Dispose();
             Label lb4Ref = lb4;
             _liveDataPane.Controls.Add(lb4Ref);
 
@@ -1068,7 +1077,7 @@ namespace GK_604D_LiveRdgs2.View
                 if (probeName != _lvp.Probe.Name)
                 {
                     string msg = string.Format("Probe specified in data file, \"{0}\", does not match current probe, \"{1}\". {2}",
-                        selFile, _lvp.Probe.Name, "Would you still like to load this data?");
+                        probeName, _lvp.Probe.Name, "Would you still like to load this data?");
                     res = MessageBox.Show(msg, "Load previous data",
                         MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
                     if (res == DialogResult.Yes)
@@ -1113,6 +1122,10 @@ namespace GK_604D_LiveRdgs2.View
     /// </summary>
     private void HookEvent(HookEventArgs hookEventArgs, KeyBoardInfo keyBoardInfo)
     {
+        // Keys reach the hook from every window of the program, the prompts too; while _opening
+        // is set no reading is recorded, as for the record buttons.
+        if (_opening)
+            return;
         int intScanCode = keyBoardInfo.scanCode;
         int intVKCode = keyBoardInfo.vkCode;
         int k = intVKCode;

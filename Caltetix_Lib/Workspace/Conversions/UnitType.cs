@@ -8,9 +8,7 @@ namespace Caltetix_Lib.Workspace.Conversions
         public enum UnitTypes
         {
             ENGLISH = 0,
-            METRIC = 1,
-            /// <summary>The metric units under the name the hole parameters page asks for.</summary>
-            UnitMillimeters = METRIC
+            METRIC = 1
         }
 
         /// <summary>The name shown for the units: "feet" or "meters".</summary>

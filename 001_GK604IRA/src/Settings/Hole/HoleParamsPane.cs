@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -86,11 +87,11 @@ namespace GK_604_IRA.Settings.Hole
             _xPad = ScaleX(_xPad);
             _yPad = ScaleY(_yPad);
 
-            // Only millimeter input units give the meters label. Every other unit type, and a null
-            // hole, show feet.
+            // Only metric input units give the meters label. English units, and a null hole, show
+            // feet.
             string labelSufx = " (feet):";
 
-            if (_hole != null && _hole.InputUnits == UnitType.UnitTypes.UnitMillimeters)
+            if (_hole != null && _hole.InputUnits == UnitType.UnitTypes.METRIC)
                 labelSufx = " (meters):";
 
             // A null hole shows 0 in every field.
@@ -166,7 +167,8 @@ namespace GK_604_IRA.Settings.Hole
             // The label is sized to the measured text plus 2 pixels and centred in the pane width
             // less both pads. For example, a width of 240 with _xPad 5 and a 100-wide label gives
             // Left 65.
-            SizeF labelSize = _myPane.CreateGraphics().MeasureString(errMsg, _myPane.CtrlFont);
+            SizeF labelSize;
+            using (Graphics g = _myPane.CreateGraphics()) labelSize = g.MeasureString(errMsg, _myPane.CtrlFont);
             errorMessageLabel.Width = (int)labelSize.Width + 2;
             errorMessageLabel.Height = (int)labelSize.Height + 2;
             errorMessageLabel.Left = (_myPane.Width - (2 * _xPad) - errorMessageLabel.Width) / 2;
@@ -185,13 +187,20 @@ namespace GK_604_IRA.Settings.Hole
 
         public override void UpdateSettings()
         {
-            // double.Parse throws on empty or non-numeric text. Fields are assigned in order, so a
-            // failure leaves the earlier values already changed on the hole. A null _hole throws
-            // here.
-            _hole.InitialDepth = double.Parse(_initialDepth.Text);
-            _hole.Increment = double.Parse(_increment.Text);
-            _hole.TopElevation = double.Parse(_startingElev.Text);
-            _hole.AzimuthAngle = double.Parse(_angleAzimuth.Text);
+            // Every field is read before any is written, so an empty or non-numeric field leaves
+            // the hole unchanged: the error is shown on the pane and the FormatException keeps the
+            // dialog on this page. A null _hole throws here.
+            double initialDepth, increment, topElevation, azimuthAngle;
+            if (!double.TryParse(_initialDepth.Text, out initialDepth) || !double.TryParse(_increment.Text, out increment)
+                || !double.TryParse(_startingElev.Text, out topElevation) || !double.TryParse(_angleAzimuth.Text, out azimuthAngle))
+            {
+                setErrorMessage("Please enter a number in each field.");
+                throw new FormatException(errorMessageLabel.Text);
+            }
+            _hole.InitialDepth = initialDepth;
+            _hole.Increment = increment;
+            _hole.TopElevation = topElevation;
+            _hole.AzimuthAngle = azimuthAngle;
         }
         #endregion
     }

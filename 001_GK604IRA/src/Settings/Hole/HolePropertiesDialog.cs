@@ -80,8 +80,15 @@ namespace GK_604_IRA.Settings.Hole
         private void MakeNewHolePane(Type holePaneType)
         {
             // Pending edits are written to _hole before the old pane is disposed, so the next pane
-            // starts from current values.
-            _holePane.UpdateSettings();
+            // starts from current values; edits the pane refuses keep it in place.
+            try
+            {
+                _holePane.UpdateSettings();
+            }
+            catch (FormatException)
+            {
+                return;
+            }
             this.Controls.Remove(_holePane);
             _holePane.Dispose();
             var ctors = holePaneType.GetConstructors();
@@ -170,8 +177,16 @@ namespace GK_604_IRA.Settings.Hole
         {
             string probeModel = "";
             string teslaVal = "";
-            // Pending edits from the pane are written to _hole before any check.
-            _holePane.UpdateSettings();
+            // Pending edits from the pane are written to _hole before any check; edits the pane
+            // refuses keep the dialog open.
+            try
+            {
+                _holePane.UpdateSettings();
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
             if(String.IsNullOrEmpty(_hole.ProbeID))
             {
                 MessageBox.Show("No probe selected! Please select a probe with the appropriate units for this hole " +

@@ -119,34 +119,36 @@ namespace GK_604_IRA.Settings.ProbeLibrary
         }
 
         /// <summary>
-        /// The dialog closes after saving even when the save fails, because SaveProbeLib swallows
-        /// those failures.
+        /// The dialog closes once the library is saved; a failed save is shown by SaveProbeLib and
+        /// leaves the dialog open.
         /// </summary>
         private void menuSaveSettings_Click(object sender, EventArgs e)
         {
-            SaveProbeLib();
-            this.Close();
+            if (SaveProbeLib()) this.Close();
         }
 
         /// <summary>
-        /// this method is used to populate the probe Config object with the GUI
+        /// this method is used to populate the probe Config object with the GUI; false when the
+        /// library could not be added or saved, after the error is shown
         /// </summary>
-        protected void SaveProbeLib()
+        protected bool SaveProbeLib()
         {
             // if this wrkspace was null, add it and set _probeLib to what has been
             // entered on the GUI
             if (_probeLib == null)
             {
                 // A new config is built from the field text. If adding it to the workspace fails,
-                // _probeLib still holds the new object.
+                // _probeLib is reset, so the next Save adds it again.
                 _probeLib = new ProbeLibConfig(_idField.Text, _nameField.Text, _descriptionField.Text, "", true);
                 try
                 {
                     WorkspaceManager.getInstance().AddProbeLib(_probeLib);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    // do nothing
+                    _probeLib = null;
+                    MessageBox.Show("Configuration Error: " + ex.Message, "Configuration error");
+                    return false;
                 }
             }
                 // otherwise update the probe lib based on the input and update the workspace
@@ -160,11 +162,13 @@ namespace GK_604_IRA.Settings.ProbeLibrary
                 {
                     _probeLib.save();
                 }
-                catch (CaltetixConfigurationException)
+                catch (CaltetixConfigurationException ex)
                 {
-                    // do nothing
+                    MessageBox.Show("Configuration Error: " + ex.Message, "Configuration error");
+                    return false;
                 }
             }
+            return true;
         }
 
         #endregion

@@ -857,8 +857,8 @@ namespace GK_604_IRA.View.Dialog
                                               MessageBoxDefaultButton.Button1))
                     {
                         case DialogResult.Cancel:
-                            // stop restoring
-                            continue;
+                            // stop restoring: the entries after this one are not offered
+                            return rct;
 
                         // "No" lets the user browse for a folder. It is created if missing, and
                         // its direct subfolders are checked for one with the library's name.
@@ -993,8 +993,8 @@ namespace GK_604_IRA.View.Dialog
                                               MessageBoxDefaultButton.Button1))
                     {
                         case DialogResult.Cancel:
-                            // stop restoring
-                            continue;
+                            // stop restoring: the entries after this one are not offered
+                            return rct;
 
                         case DialogResult.No:
                             // browse for new folder

@@ -440,8 +440,8 @@ namespace GK_604_IRA.View.Dialog
 
 			// Setup the display grid
 			deleteRest.InitGrid(ConfigElements.Probe);
-			// Unlike the other handlers, the child dialog is not disposed here after it closes.
 			deleteRest.ShowDialog();
+			deleteRest.Dispose();
 
 			// Re-init the folder lists
 			UpdateFolderLists();

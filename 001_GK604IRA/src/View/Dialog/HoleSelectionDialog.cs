@@ -121,9 +121,9 @@ namespace GK_604_IRA.View.Dialog
                     }
                 }
                 this.Controls.Add(projectNameCB);
-                // This needs at least one hole across the projects, because index 0 is out of
-                // range on an empty list.
-                projectNameCB.SelectedIndex = 0;
+                // Projects without holes leave the list empty, with nothing to select; the caller
+                // then sees NumberOfHoles 0.
+                if (projectNameCB.Items.Count > 0) projectNameCB.SelectedIndex = 0;
             }
 
             lblProjectNames = new Label();

@@ -181,7 +181,7 @@ namespace GK_604_IRA.View.Dialog
             }
 
 			// For deflection reports the menu stays off here because the second file has not been
-			// validated yet; btnSelectFile2_Click enables it once that file loads.
+			// validated yet; btnSelectFile2_Click enables it once that file loads after this one.
 			menuOptions.Enabled				= !(idx == VIEW_A_DEFLECTION_DATA_AS_TABLE 	||
 		                                       idx == VIEW_B_DEFLECTION_DATA_AS_TABLE	||
 											   idx == VIEW_A_DEFLECTION_DATA_AS_GRAPH	||
@@ -428,9 +428,9 @@ namespace GK_604_IRA.View.Dialog
 			}
 
 			// The text box is updated only after a successful load, so it never shows a rejected
-			// file.
+			// file. The menu comes back only when the first file is set too.
 			txbFile2.Text		= path;
-			menuOptions.Enabled = true;
+			menuOptions.Enabled = txbFile1.Text != "";
 			menuSaveReport.Enabled = true;
 		}
 
@@ -793,7 +793,6 @@ namespace GK_604_IRA.View.Dialog
 			this.menuOptions.MenuItems.Add(this.menuSaveReport);
 			this.menuOptions.MenuItems.Add(this.menuView);
 			this.menuOptions.Text = "Menu";
-			this.menuOptions.Click += new System.EventHandler(this.menuView_Click);
 			// 
 			// menuSaveReport
 			// 

@@ -174,12 +174,16 @@ namespace GK_604_IRA.View.Graphs
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         private void _imageButton1_Click(object sender, EventArgs e)
         {
-            // "MarkerOff" means the marker is currently shown. Hiding it gives the graph back its
-            // full height.
+            // "MarkerOff" means the marker is currently shown. Hiding it gives the graph back the
+            // height of the value labels and hides them; the marker handler is attached only while
+            // it shows.
             if (_imageButton1.Tag.Equals("MarkerOff"))
             {
                 _graph1.Markers[0].Visible = false;
-                this._graph1.Height = this.Height;
+                _graph1.Markers[0].MarkerChanged -= new EventHandler(ViewDeflectionGraph_MarkerChanged);
+                lblYValues.Visible = false;
+                lblXValues.Visible = false;
+                this._graph1.Height = this._graph1.Height + lblXValues.Height;
 
                 _graph1.Refresh();
                 _imageButton1.Image = _hiRes ? Properties.Resources.IMG_BigMarkerOn : Properties.Resources.IMG_MarkerOn;

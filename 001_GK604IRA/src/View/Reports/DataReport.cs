@@ -86,20 +86,26 @@ namespace GK_604_IRA.View.Reports
       FileStream fs = new FileStream(fileName, FileMode.Create);
       StreamWriter sw = new StreamWriter(fs, System.Text.Encoding.UTF8);
 
-      CreateReportMetaData(units, sw);
-      string line = stringReader.ReadLine();
-      // Data rows are copied line by line between the header block and the suffix.
-      while(null != line)
+      // The writer, and with it the file, is closed in the finally block, also when writing throws.
+      try
       {
-        sw.WriteLine(line);
-        line = stringReader.ReadLine();
-      } // end-while
+        CreateReportMetaData(units, sw);
+        string line = stringReader.ReadLine();
+        // Data rows are copied line by line between the header block and the suffix.
+        while(null != line)
+        {
+          sw.WriteLine(line);
+          line = stringReader.ReadLine();
+        } // end-while
 
-      WriteSuffix(sw);
-      
-      // If anything before this throws, the stream is left open.
-      sw.Flush();
-      sw.Close();
+        WriteSuffix(sw);
+
+        sw.Flush();
+      }
+      finally
+      {
+        sw.Close();
+      }
       stringReader.Close();
     } // EOM
     

@@ -204,7 +204,7 @@ namespace GK_604_IRA.View.Tables
 			dataGridEx1.Width = this.Width - 2*_pad;
 			// The grid sits under the data panel, whose height was set only from the header pane.
 			// It takes the remaining form height.
-			dataGridEx1.Location = new Point(Left+_pad, _dataPanel.Bottom+_yPad);			
+			dataGridEx1.Location = new Point(_pad, _dataPanel.Bottom+_yPad);			
 			dataGridEx1.Height = Height - (dataGridEx1.Top+_yPad);
 			dataGridEx1.HiRes = _hiRes;			
 

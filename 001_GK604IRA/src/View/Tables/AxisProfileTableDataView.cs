@@ -221,7 +221,7 @@ namespace GK_604_IRA.View.Tables
       dataGridEx1.Height = Height - (fileName.Bottom + 2 * _pad);
       dataGridEx1.Width = Width - (2 * _pad);
       dataGridEx1.Location = new System.Drawing.Point(
-        Left + _pad, fileName.Bottom + _pad);
+        _pad, fileName.Bottom + _pad);
 
       dataGridEx1.HiRes = _hiRes;
       UpdateHeaderControl(_dataParser.FileData1);

@@ -123,41 +123,48 @@ namespace GK_604_IRA.View.Tables
             FileStream fStrm = new FileStream(_fileName, FileMode.Open);
             StreamReader strRdr = new StreamReader(fStrm, System.Text.Encoding.UTF8);
 
-            // hdrIdx only advances on a parsed line, so a blank header line is skipped and counted
-            // in failCnt. Failures are counted over the whole header, not consecutively.
-            while (hdrIdx <= MAX_HDR_LINES)
+            // The reader and the stream are closed in the finally block, also when parsing throws.
+            try
             {
-                if (!ParseFileHdrLine(hdrIdx, strRdr.ReadLine()))
+                // hdrIdx only advances on a parsed line, so a blank header line is skipped and counted
+                // in failCnt. Failures are counted over the whole header, not consecutively.
+                while (hdrIdx <= MAX_HDR_LINES)
                 {
-                    failCnt++;
-                    // On the third failure, parsing stops quietly only if hdrIdx has reached
-                    // _readings + 9. The loop keeps hdrIdx at 9 or below, so that can only happen
-                    // with a reading count of 0 or less. Any other case rejects the file.
-                    if (failCnt > 2)
+                    if (!ParseFileHdrLine(hdrIdx, strRdr.ReadLine()))
                     {
-                        if (hdrIdx >= _readings + MAX_HDR_LINES)
-                            break;
-                        throw new FormatException("File data corrupt");
+                        failCnt++;
+                        // On the third failure, parsing stops quietly only if hdrIdx has reached
+                        // _readings + 9. The loop keeps hdrIdx at 9 or below, so that can only happen
+                        // with a reading count of 0 or less. Any other case rejects the file.
+                        if (failCnt > 2)
+                        {
+                            if (hdrIdx >= _readings + MAX_HDR_LINES)
+                                break;
+                            throw new FormatException("File data corrupt");
+                        }
                     }
+                    else hdrIdx++;
                 }
-                else hdrIdx++;
+
+                // The data format is chosen from the path text, case-insensitively. "_COMPASS"
+                // anywhere in it means compass data, "_TILTMETER" means tiltmeter data, and anything
+                // else means inclinometer rows.
+                if (_fileName.ToUpper().Contains("_COMPASS"))
+                    ParseCompassFileData(strRdr);
+                else if (_fileName.ToUpper().Contains("_TILTMETER"))
+                    ParseTiltmeterData(strRdr);
+                else
+                    ParseFileData(strRdr);
+
+                // Needs Hole, so it has to follow the header loop.
+                GetHoleConfig();
             }
-
-            // The data format is chosen from the path text, case-insensitively. "_COMPASS"
-            // anywhere in it means compass data, "_TILTMETER" means tiltmeter data, and anything
-            // else means inclinometer rows.
-            if (_fileName.ToUpper().Contains("_COMPASS"))
-                ParseCompassFileData(strRdr);
-            else if (_fileName.ToUpper().Contains("_TILTMETER"))
-                ParseTiltmeterData(strRdr);
-            else
-                ParseFileData(strRdr);
-
-            // Needs Hole, so it has to follow the header loop.
-            GetHoleConfig();
-            strRdr.Close();
-            if (fStrm != null)
-                fStrm.Dispose();
+            finally
+            {
+                strRdr.Close();
+                if (fStrm != null)
+                    fStrm.Dispose();
+            }
         }
 
         /// <summary>(internal)parse the data values of the file</summary>
@@ -180,8 +187,9 @@ namespace GK_604_IRA.View.Tables
             do
             {
                 line = strRdr.ReadLine();
-                // NaN rows are dropped without counting toward the reading total.
-                if (line.Contains("NaN"))
+                // Blank and NaN rows are dropped without counting toward the reading total; the end
+                // of the file (no line) stops the loop.
+                if (String.IsNullOrEmpty(line) || line.Contains("NaN"))
                 {                 
                     if (strRdr.EndOfStream)
                         break;
@@ -193,7 +201,7 @@ namespace GK_604_IRA.View.Tables
                 // compass value is skipped uncounted.
                 str = line.Split(',');
                 lvlVal = str[0].Trim();
-                comVal = str[1].Trim();
+                comVal = (str.Length > 1) ? str[1].Trim() : "";
 
                 if (!String.IsNullOrEmpty(lvlVal) && !String.IsNullOrEmpty(comVal))
                 {

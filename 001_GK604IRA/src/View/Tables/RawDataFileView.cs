@@ -124,7 +124,7 @@ namespace GK_604_IRA.View.Tables
             // The grid is placed under the Readings box, which is the lowest header control.
             this.dataGridEx1.Height = this.Height - (this.txbReadings.Bottom + 2*_pad);
             this.dataGridEx1.Width = this.Width - (2*_pad);
-            this.dataGridEx1.Location = new System.Drawing.Point(this.Left + _pad, this.txbReadings.Bottom + _pad);
+            this.dataGridEx1.Location = new System.Drawing.Point(_pad, this.txbReadings.Bottom + _pad);
             this.dataGridEx1.HiRes = _hiRes;
             
             // Only the part after the last backslash is shown. UpdateHeaderControl then overwrites
