@@ -44,14 +44,6 @@ namespace Tests.ImportExport
             return mgr;
         }
 
-        private static ProjectConfig AddProject(WorkspaceManager mgr, string name)
-        {
-            ProjectConfig project = new ProjectConfig(ProjectConfig.generateNewId());
-            project.Name = name;
-            mgr.addProject(project);
-            return project;
-        }
-
         private static HoleConfig AddHole(ProjectConfig project, string name)
         {
             HoleConfig hole = new HoleConfig(HoleConfig.generateNewId());
@@ -92,14 +84,14 @@ namespace Tests.ImportExport
         public void HoleExportedFromOneWorkspaceImportsIntoAProjectOfAnotherWithTheSameSettings()
         {
             WorkspaceManager a = NewManager("A");
-            ProjectConfig north = AddProject(a, "North");
+            ProjectConfig north = AddProject(a.CurrentWorkspace, "North");
             HoleConfig hole = AddHole(north, "BH-1");
             ImpExp export = new ImpExp(a, north.Id, _temp + "out\\");
             export.ExportHoleConfig(hole.Id);
             Assert.True(File.Exists(_temp + "out/BH-1.lvhe"), export.ErrorMessage);
 
             WorkspaceManager b = NewManager("B");
-            ProjectConfig south = AddProject(b, "South");
+            ProjectConfig south = AddProject(b.CurrentWorkspace, "South");
             ImpExp import = new ImpExp(b, south.Id, _temp + "out/BH-1.lvhe");
             Assert.NotNull(import.ImportHole());
             Assert.Equal("Hole \"BH-1\" imported into project \"South\".", import.ErrorMessage);
@@ -112,7 +104,7 @@ namespace Tests.ImportExport
         public void ProjectExportedWithItsHolesImportsIntoAnotherWorkspaceWithTheSameSettings()
         {
             WorkspaceManager a = NewManager("A");
-            ProjectConfig north = AddProject(a, "North");
+            ProjectConfig north = AddProject(a.CurrentWorkspace, "North");
             AddHole(north, "BH-1");
             AddHole(north, "BH-2");
             new ImpExp(a, north.Id, _temp + "out\\").ExportProject();
@@ -176,7 +168,7 @@ namespace Tests.ImportExport
         public void ImportOfAFileThatIsNotSuchAnExportFailsAndAddsNothing()
         {
             WorkspaceManager a = NewManager("A");
-            ProjectConfig north = AddProject(a, "North");
+            ProjectConfig north = AddProject(a.CurrentWorkspace, "North");
             new ImpExp(a, "", _temp + "out\\").ExportProbe(AddProbe(a.CurrentProbLib, "P-100").Id);
             ImpExp import = new ImpExp(a, north.Id, _temp + "out/P-100.gkpe");
             Assert.Null(import.ImportHole());
@@ -210,7 +202,7 @@ namespace Tests.ImportExport
         public void ExportIntoAMissingFolderFailsWithTheReason()
         {
             WorkspaceManager a = NewManager("A");
-            ProjectConfig north = AddProject(a, "North");
+            ProjectConfig north = AddProject(a.CurrentWorkspace, "North");
             ImpExp export = new ImpExp(a, north.Id, _temp + "gone\\");
             export.ExportProject();
             Assert.Contains(_temp + "gone", export.ErrorMessage);
