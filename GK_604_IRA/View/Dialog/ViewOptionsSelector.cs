@@ -478,7 +478,7 @@ namespace GK_604_IRA.View.Dialog
 					{
 						options[0]			= true;
 						options[1]		    = _sortOrderCombo.Text == "Top Down";
-						options[2]			= _includeElev.Checked;
+						options[Tables.TableDataView.INCL_ELEV]			= _includeElev.Checked;
 						options[3]			= false;
 						
 						View.Tables.RawDataFileView	viewer	= new View.Tables.RawDataFileView(_file1, options);
@@ -498,7 +498,7 @@ namespace GK_604_IRA.View.Dialog
 
 						options[0]			= VIEW_A_PROFILE_DATA_AS_TABLE == index;
 						options[1]		    = _sortOrderCombo.Text == "Top Down";
-						options[2]			= _includeElev.Checked;
+						options[Tables.TableDataView.INCL_ELEV]			= _includeElev.Checked;
 						options[3]			= _correctSkew.Checked;
 
 						View.Tables.AxisProfileTableDataView viewer	= new View.Tables.AxisProfileTableDataView(_file1, _unitsCombo.Text, options);
@@ -520,7 +520,7 @@ namespace GK_604_IRA.View.Dialog
 						
 						options[0]					= VIEW_A_DEFLECTION_DATA_AS_TABLE == index;
 						options[1]					= _sortOrderCombo.Text == "Top Down";
-						options[2]					= _includeElev.Checked;
+						options[Tables.TableDataView.INCL_ELEV]					= _includeElev.Checked;
 						options[3]					= _correctSkew.Checked;
 
 						View.Tables.AxisDeflectionTableDataView viewer	= new View.Tables.AxisDeflectionTableDataView(files, _unitsCombo.Text, options);
@@ -538,7 +538,7 @@ namespace GK_604_IRA.View.Dialog
 
 						options[0]			= VIEW_A_PROFILE_DATA_AS_GRAPH == index;
 						options[1]		    = _sortOrderCombo.Text == "Top Down";
-						options[2]			= _includeElev.Checked;
+						options[Tables.TableDataView.INCL_ELEV]			= _includeElev.Checked;
 						options[3]			= _correctSkew.Checked;
 
 						View.Graphs.ViewProfileGraph viewer	= new View.Graphs.ViewProfileGraph(_file1, _unitsCombo.Text, options);
@@ -561,7 +561,7 @@ namespace GK_604_IRA.View.Dialog
 						
 						options[0]					= VIEW_A_DEFLECTION_DATA_AS_GRAPH == index;
 						options[1]					= _sortOrderCombo.Text == "Top Down";
-						options[2]					= _includeElev.Checked;
+						options[Tables.TableDataView.INCL_ELEV]					= _includeElev.Checked;
 						options[3]					= _correctSkew.Checked;
 
 						View.Graphs.ViewDeflectionGraph viewer	= new View.Graphs.ViewDeflectionGraph(files, _unitsCombo.Text, options);
@@ -588,7 +588,7 @@ namespace GK_604_IRA.View.Dialog
 
 			// Tab is the default field separator. For ".csv" it becomes a comma when the decimal
 			// separator is a point, otherwise a semicolon, so numbers like "1,5" are not split.
-			char comma					   = (char)9;
+			char delim					   = '\t';
 			DialogResult		result;
 			String	fileName			   = "";
 			String  fileNameComp		   = "";
@@ -610,14 +610,14 @@ namespace GK_604_IRA.View.Dialog
 						return;
 
 					if( fileName.ToLower().Contains(".csv"))
-						comma			= ("." == System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) ? ',' : ';';
+						delim			= ("." == System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) ? ',' : ';';
 
 					options[0]			= true;
 					options[1]			= _sortOrderCombo.Text == "Top Down";
-					options[2]			= _includeElev.Checked;
+					options[Tables.TableDataView.INCL_ELEV]			= _includeElev.Checked;
 					options[3]			= false;
 						
-					View.Reports.RawDataReport	report	= new View.Reports.RawDataReport(_file1, options, comma);
+					View.Reports.RawDataReport	report	= new View.Reports.RawDataReport(_file1, options, delim);
 					report.SaveData(_unitsCombo.Text, fileName);
 
 					break;
@@ -639,14 +639,14 @@ namespace GK_604_IRA.View.Dialog
 					fileNameComp		= fileName.ToLower();
 
 					if(fileNameComp.Contains(".csv"))
-						comma			= ("." == System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) ? ',' : ';';
+						delim			= ("." == System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) ? ',' : ';';
 
 					options[0]			= VIEW_A_PROFILE_DATA_AS_TABLE == index;
 					options[1]		    = _sortOrderCombo.Text == "Top Down";
-					options[2]			= _includeElev.Checked;
+					options[Tables.TableDataView.INCL_ELEV]			= _includeElev.Checked;
 					options[3]			= _correctSkew.Checked;
 
-					View.Reports.ProfileTableDataReport	report	= new View.Reports.ProfileTableDataReport(_file1, options, comma);
+					View.Reports.ProfileTableDataReport	report	= new View.Reports.ProfileTableDataReport(_file1, options, delim);
 					report.SaveData(_unitsCombo.Text, fileName);
 
 					break;
@@ -668,7 +668,7 @@ namespace GK_604_IRA.View.Dialog
 					fileNameComp		= fileName.ToLower();
 
 					if(fileNameComp.Contains(".csv"))
-						comma			= ("." == System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) ? ',' : ';';
+						delim			= ("." == System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) ? ',' : ';';
 
 					Tables.FileData[] files			= new Tables.FileData[2];
 					files[0]						= _file1;
@@ -676,10 +676,10 @@ namespace GK_604_IRA.View.Dialog
 						
 					options[0]						= VIEW_A_DEFLECTION_DATA_AS_TABLE == index;
 					options[1]						= _sortOrderCombo.Text == "Top Down";
-					options[2]						= _includeElev.Checked;
+					options[Tables.TableDataView.INCL_ELEV]						= _includeElev.Checked;
 					options[3]						= _correctSkew.Checked;
 
-					View.Reports.DeflectionTableDataReport	report	= new View.Reports.DeflectionTableDataReport(_file1, _file2, options, comma);
+					View.Reports.DeflectionTableDataReport	report	= new View.Reports.DeflectionTableDataReport(_file1, _file2, options, delim);
 					report.SaveData(_unitsCombo.Text, fileName);
 
 					break;
@@ -702,7 +702,7 @@ namespace GK_604_IRA.View.Dialog
 
 					options[0]			= VIEW_A_PROFILE_DATA_AS_GRAPH == index;
 					options[1]		    = _sortOrderCombo.Text == "Top Down";
-					options[2]			= _includeElev.Checked;
+					options[Tables.TableDataView.INCL_ELEV]			= _includeElev.Checked;
 					options[3]			= _correctSkew.Checked;
 
 					View.Graphs.ViewProfileGraph viewer	= new View.Graphs.ViewProfileGraph(_file1, _unitsCombo.Text, options);
@@ -733,7 +733,7 @@ namespace GK_604_IRA.View.Dialog
 						
 					options[0]						= VIEW_A_DEFLECTION_DATA_AS_GRAPH == index;
 					options[1]						= _sortOrderCombo.Text == "Top Down";
-					options[2]						= _includeElev.Checked;
+					options[Tables.TableDataView.INCL_ELEV]						= _includeElev.Checked;
 					options[3]						= _correctSkew.Checked;
 
 					View.Graphs.ViewDeflectionGraph viewer	= new View.Graphs.ViewDeflectionGraph(files, _unitsCombo.Text, options);

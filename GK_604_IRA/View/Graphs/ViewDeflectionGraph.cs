@@ -35,7 +35,7 @@ namespace GK_604_IRA.View.Graphs
 
 			_viewA_axis = options[0];
 			_topDown    = options[1];
-			_inclElev   = options[2];
+			_inclElev   = options[Tables.TableDataView.INCL_ELEV];
 			_correctSkew= options[3];
 			_unitLab = units;
 

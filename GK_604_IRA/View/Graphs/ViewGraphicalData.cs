@@ -68,9 +68,9 @@ namespace GK_604_IRA.View.Graphs
         {
             _fileName = fileName;
 
-            OSinfo sup = new OSinfo();
+            OSinfo osInfo = new OSinfo();
             // The menu is kept only on CE4 and CE5.
-            if (sup.MyOStype != OSinfo.OStype.CE4 && sup.MyOStype != OSinfo.OStype.CE5) this.Menu = null;
+            if (osInfo.MyOStype != OSinfo.OStype.CE4 && osInfo.MyOStype != OSinfo.OStype.CE5) this.Menu = null;
 
             //
             // Required for Windows Form Designer support
@@ -236,7 +236,7 @@ namespace GK_604_IRA.View.Graphs
         {
             // Vertical line through the middle of the plot area. With a symmetric X axis this
             // marks zero deflection.
-            float midPointX = (float)(_graph1.PlotRectangle.X + _graph1.PlotRectangle.Width / 2);
+            float midPointX = _graph1.PlotRectangle.X + _graph1.PlotRectangle.Width / 2;
             Pen p = new Pen(Color.DarkBlue);
             e.Graphics.DrawLine(p, midPointX, _graph1.PlotRectangle.Top, midPointX, _graph1.PlotRectangle.Bottom);
             p.Dispose();
@@ -269,14 +269,14 @@ namespace GK_604_IRA.View.Graphs
         /// </summary>
         protected double[,] ParseDataForDeflection(Tables.FileData fd1, Tables.FileData fd2)
         {
-            int readings = 0;
+            int stop = 0;
             int count = fd1.Readings;
 
             int j = 0;
             int start = 0;
-            int end = 0;
+            int step = 0;
             int d1, d2, d3, d4;
-            int cl, bl;
+            int aChange, bChange;
 
             double deflX = 0;
             double a_axis;
@@ -293,9 +293,9 @@ namespace GK_604_IRA.View.Graphs
             if (_correctSkew)
             {
                 // convert to radians
-                double point = fd1.HoleCfg.AzimuthAngle/180d*Math.PI;
-                sinV = Math.Sin(point);
-                cosV = Math.Cos(point);
+                double radians = fd1.HoleCfg.AzimuthAngle/180d*Math.PI;
+                sinV = Math.Sin(radians);
+                cosV = Math.Cos(radians);
             }
 
             count = Math.Min(count, fd2.Readings);
@@ -305,14 +305,14 @@ namespace GK_604_IRA.View.Graphs
             if (_topDown)
             {
                 start = count - 1;
-                end = -1;
-                readings = -1;
+                step = -1;
+                stop = -1;
             }
             else
             {
                 start = 0;
-                end = 1;
-                readings = count;
+                step = 1;
+                stop = count;
             }
 
             // Scales the field itself, so each parse call multiplies it again. _mult and _interval
@@ -324,7 +324,7 @@ namespace GK_604_IRA.View.Graphs
             // The array is filled from its end whatever the walk direction. Top-down therefore
             // keeps file order and bottom-up reverses it.
             j = count - 1;
-            for (int i = start; i != readings; i += end)
+            for (int i = start; i != stop; i += step)
             {
                 // Each face difference is cast to int, dropping any fraction.
                 d1 = (int)(fd1.AplusVals[i] - fd1.AminusVals[i]);
@@ -333,11 +333,11 @@ namespace GK_604_IRA.View.Graphs
                 d4 = (int)(fd2.BplusVals[i] - fd2.BminusVals[i]);
 
                 // Change of the second survey against the first at the same index.
-                cl = d3 - d1;
-                bl = d4 - d2;
+                aChange = d3 - d1;
+                bChange = d4 - d2;
 
-                a_axis = cl * _mult;
-                b_axis = bl * _mult;
+                a_axis = aChange * _mult;
+                b_axis = bChange * _mult;
 
                 if (_viewA_axis)
                 {
@@ -368,8 +368,8 @@ namespace GK_604_IRA.View.Graphs
 
             int j = 0;
             int start = 0;
-            int end = 0;
-            int readings = 0;
+            int step = 0;
+            int stop = 0;
             double d1, d2;
 
             double deflX = 0;
@@ -382,22 +382,22 @@ namespace GK_604_IRA.View.Graphs
             if (_correctSkew)
             {
                 // convert to radians
-                double point = fd.HoleCfg.AzimuthAngle/180d*Math.PI;
-                sinV = Math.Sin(point);
-                cosV = Math.Cos(point);
+                double radians = fd.HoleCfg.AzimuthAngle/180d*Math.PI;
+                sinV = Math.Sin(radians);
+                cosV = Math.Cos(radians);
             }
 
             if (_topDown)
             {
                 start = count - 1;
-                end = -1;
-                readings = -1;
+                step = -1;
+                stop = -1;
             }
             else
             {
                 start = 0;
-                end = 1;
-                readings = count;
+                step = 1;
+                stop = count;
             }
 
             _mult *= Math.Abs(_interval) / 2;
@@ -405,7 +405,7 @@ namespace GK_604_IRA.View.Graphs
             double[,] deflData = new double[2, count];
 
             j = count - 1;
-            for (int i = start; i != readings; i += end)
+            for (int i = start; i != stop; i += step)
             {
                 d1 = fd.AplusVals[i] - fd.AminusVals[i];
                 d2 = fd.BplusVals[i] - fd.BminusVals[i];
@@ -439,8 +439,8 @@ namespace GK_604_IRA.View.Graphs
             int count = fd.Readings;
             int i;
             int start;
-            int end;
-            int readings;
+            int step;
+            int stop;
             string delim1 = "\n";
             StringBuilder exportText = new StringBuilder();
 
@@ -449,17 +449,17 @@ namespace GK_604_IRA.View.Graphs
             if (_topDown)
             {
                 start = count - 1;
-                end = -1;
-                readings = -1;
+                step = -1;
+                stop = -1;
             }
             else
             {
                 start = 0;
-                end = 1;
-                readings = count;
+                step = 1;
+                stop = count;
             }
 
-            for (i = start; i != readings; i+=end)
+            for (i = start; i != stop; i+=step)
             {
                 exportText.Append(fd.Levels[i].ToString()).Append(",");
                 exportText.Append(fd.AplusVals[i].ToString()).Append(",");

@@ -34,7 +34,7 @@ namespace GK_604_IRA.View.Graphs
 			this._fileData = fd;
 			this._viewA_axis = options[0];
 			this._topDown = options[1];
-			this._inclElev = options[2];
+			this._inclElev = options[Tables.TableDataView.INCL_ELEV];
 			this._correctSkew = options[3];
 			this._unitLab = units;
 

@@ -80,8 +80,7 @@ namespace GK_604_IRA.View.Reports
 			// SetUnits has to run before ParseData, since the rows are computed with _mult.
 			_destFile = fileName;
       SetUnits(units);
-      string result = ParseData();
-      StringReader stringReader = new StringReader(result);
+      StringReader stringReader = new StringReader(ParseData());
       // FileMode.Create replaces any existing file at this path.
       FileStream fs = new FileStream(fileName, FileMode.Create);
       StreamWriter sw = new StreamWriter(fs, System.Text.Encoding.UTF8);

@@ -112,7 +112,7 @@ namespace GK_604_IRA.View.Tables
 			_readsField.Text = minNumReadings.ToString();
 
 			// The pane height follows its last added row. PrevCtrl must be cleared on a new pane,
-			// as at 126, so rows start from the top.
+			// as it is for each new pane below, so rows start from the top.
 			_hdrPane.Height = _hdrPane.PrevCtrl.Bottom + _yPad;
 			
 			_dataPanel.Height = _hdrPane.Height+_yPad/2;
@@ -293,25 +293,25 @@ namespace GK_604_IRA.View.Tables
 			{
 				switch(i)
 				{
-					case 1:	// Vertical depth step
+					case FileData.INFO:	// Vertical depth step
 						_units = fd.Units;
 						break;
-					case 2:	// Project set name
+					case FileData.PROJECT:	// Project set name
 						txbProject.Text = fd.Project;
 						break;
-					case 3:	// Hole ID or name
+					case FileData.HOLE:	// Hole ID or name
 						txbHole.Text = fd.Hole;
 						break;
-					case 4:	// Date of file reading
+					case FileData.DATE:	// Date of file reading
 						txbDate.Text = fd.Date;
 						break;
-					case 5:	// Time of file reading
+					case FileData.TIME:	// Time of file reading
 						txbDate.Text += "  " + fd.Time;
 						break;
-					case 6:	// Name of probe used to create file
+					case FileData.PROBE:	// Name of probe used to create file
 						txbProbe.Text = fd.Probe;
 						break;
-					case 7:	// File saved from the instrument
+					case FileData.FILENAME:	// File saved from the instrument
 						fileName.Text = fd.Name;
 						break;
 				}

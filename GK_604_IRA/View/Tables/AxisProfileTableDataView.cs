@@ -298,31 +298,31 @@ namespace GK_604_IRA.View.Tables
       {
         switch(i)
         {
-          case 1:
+          case FileData.INFO:
             _units = fd.Units;
             break;
 
-          case 2:
+          case FileData.PROJECT:
             txbProject.Text = fd.Project;
             break;
 
-          case 3:
+          case FileData.HOLE:
             txbHole.Text = fd.Hole;
             break;
 
-          case 4:
+          case FileData.DATE:
             txbDate.Text = fd.Date;
             break;
 
-          case 5:
+          case FileData.TIME:
             txbDate.Text += "  " + fd.Time;
             break;
 
-          case 6:
+          case FileData.PROBE:
             txbProbe.Text = fd.Probe;
             break;
 
-          case 7:
+          case FileData.FILENAME:
             fileName.Text = fd.Name;
             break;
         } // end-switch

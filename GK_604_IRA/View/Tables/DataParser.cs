@@ -29,7 +29,7 @@ namespace GK_604_IRA.View.Tables
             // add an elevation column, [3] correct for skew. Fewer than four entries throws.
             _viewA_axis = opts[0];
             _topDown = opts[1];
-            _inclElev = opts[2];
+            _inclElev = opts[TableDataView.INCL_ELEV];
             _correctSkew = opts[3];
 
             // Format flags come from the first file only.
@@ -109,18 +109,18 @@ namespace GK_604_IRA.View.Tables
         public string ParseDataForProfile(double mult, double startingLevel)
         {
             int readings = _fileData1.Readings;
-            int hi = 0;
+            int startRow = 0;
             int incr = 0;
             int trm = 0;
             double sum = 0.0;
             double ap = 0.0;
             double sinTheta = 0.0;
             double bp = 0.0;
-            double bm = 0.0;
+            double bSum = 0.0;
             double minRead = double.MaxValue;
             double maxRead = double.MinValue;
             double avgSum = 0.0;
-            double lastLvl = 0.0;
+            double aSum = 0.0;
             double val = 0.0;
             double res = 0.0;
             double adj = 1.0;
@@ -144,13 +144,13 @@ namespace GK_604_IRA.View.Tables
             // their own index and the output is always reversed, last row first.
             if (_topDown)
             {
-                hi = readings - 1;
+                startRow = readings - 1;
                 incr = -1;
                 trm = -1;
             }
             else
             {
-                hi = 0;
+                startRow = 0;
                 incr = +1;
                 trm = readings;
             }
@@ -160,7 +160,7 @@ namespace GK_604_IRA.View.Tables
             mult = mult * Math.Abs(_fileData1.HoleCfg.Increment) / 2.0;
 
             string[] vals = new string[readings];
-            for (int i = hi; i != trm; i += incr)
+            for (int i = startRow; i != trm; i += incr)
             {
                 StringBuilder sb = new StringBuilder();
                 if (_inclElev)
@@ -173,9 +173,9 @@ namespace GK_604_IRA.View.Tables
                 ap = _fileData1.AplusVals[i] - _fileData1.AminusVals[i];
                 bp = _fileData1.BplusVals[i] - _fileData1.BminusVals[i];
                 // Sums of each opposing pair; their trimmed mean becomes MaxOffset.
-                lastLvl = _fileData1.AplusVals[i] + _fileData1.AminusVals[i];
+                aSum = _fileData1.AplusVals[i] + _fileData1.AminusVals[i];
 
-                bm = _fileData1.BplusVals[i] + _fileData1.BminusVals[i];
+                bSum = _fileData1.BplusVals[i] + _fileData1.BminusVals[i];
 
                 val = ap * mult;
                 res = bp * mult;
@@ -185,11 +185,11 @@ namespace GK_604_IRA.View.Tables
                     sb.Append(_fileData1.AplusVals[i].ToString("#0")).Append(_delim);
                     sb.Append(_fileData1.AminusVals[i].ToString("#0")).Append(_delim);
 
-                    minRead = Math.Min(minRead, lastLvl);
-                    maxRead = Math.Max(maxRead, lastLvl);
-                    avgSum += lastLvl;
+                    minRead = Math.Min(minRead, aSum);
+                    maxRead = Math.Max(maxRead, aSum);
+                    avgSum += aSum;
 
-                    sb.Append(lastLvl.ToString("#0")).Append(_delim);
+                    sb.Append(aSum.ToString("#0")).Append(_delim);
                     sb.Append(ap.ToString("#0")).Append(_delim);
                     // Half the difference, rounded up: 481 gives 241 and -481 gives -240.
                     sb.Append((Math.Ceiling(ap/2)).ToString("#0")).Append(_delim);
@@ -200,11 +200,11 @@ namespace GK_604_IRA.View.Tables
                     sb.Append(_fileData1.BplusVals[i].ToString("#0")).Append(_delim);
                     sb.Append(_fileData1.BminusVals[i].ToString("#0")).Append(_delim);
 
-                    minRead = Math.Min(minRead, bm);
-                    maxRead = Math.Max(maxRead, bm);
-                    avgSum += bm;
+                    minRead = Math.Min(minRead, bSum);
+                    maxRead = Math.Max(maxRead, bSum);
+                    avgSum += bSum;
 
-                    sb.Append(bm.ToString("#0")).Append(_delim);
+                    sb.Append(bSum.ToString("#0")).Append(_delim);
                     sb.Append(bp.ToString("#0")).Append(_delim);
                     sb.Append((Math.Ceiling(bp/2)).ToString("#0")).Append(_delim);
                     sum += (val * sinTheta) + (res * adj);

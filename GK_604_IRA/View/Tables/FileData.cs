@@ -300,7 +300,7 @@ namespace GK_604_IRA.View.Tables
                 case 0:
                     break;
 
-                case (int)FileData.INFO:
+                case FileData.INFO:
                     // Character 7 of the INFO line selects the units. "E" gives feet with a 2.0
                     // interval; anything else gives meters with 0.5. A line shorter than 7
                     // characters throws.
@@ -316,13 +316,13 @@ namespace GK_604_IRA.View.Tables
                     }
                     break;
 
-                case (int)FileData.TIME:
+                case FileData.TIME:
                     // Keeps everything after the first colon, so a time such as "10:30:00" keeps
                     // its own colons. With no colon, the whole line is kept.
                     _props[FileData.TIME] = line.Substring(line.IndexOf(':') + 1).Trim();
                     break;
 
-                case (int)FileData.READINGS:
+                case FileData.READINGS:
                     // No colon gives a count of 0. A non-numeric value also gives 0, and if the
                     // label is "UNITS" its lower-cased value replaces the units set from INFO. The
                     // interval is not changed.
@@ -350,7 +350,7 @@ namespace GK_604_IRA.View.Tables
                     }
                     break;
 
-                case (int)FileData.HEADER:
+                case FileData.HEADER:
                     // Kept whole; Header splits it on commas.
                     _props[FileData.HEADER] = line;
                     break;
@@ -479,7 +479,7 @@ namespace GK_604_IRA.View.Tables
         /// <summary>access to the file creation date</summary>
         public string Date
         {
-            get { return _props[(int)FileData.DATE]; }
+            get { return _props[FileData.DATE]; }
         }
         /// <summary>access to the file creation dates</summary>
         public long[] DateTimeVals
@@ -495,12 +495,12 @@ namespace GK_604_IRA.View.Tables
         public string[] Header
         {
             // Only set when the tenth header line was parsed.
-            get { return _props[(int)FileData.HEADER].Split(','); }
+            get { return _props[FileData.HEADER].Split(','); }
         }
         /// <summary>access to the hole name</summary>
         public string Hole
         {
-            get { return _props[(int)FileData.HOLE]; }
+            get { return _props[FileData.HOLE]; }
         }
 
         /// <summary>access to the HoleConfig used during data collection</summary>
@@ -523,18 +523,18 @@ namespace GK_604_IRA.View.Tables
         /// <summary>access to the file name</summary>
         public string Name
         {
-            get { return _props[(int)FileData.FILENAME]; }
+            get { return _props[FileData.FILENAME]; }
         }
 
         public string Probe
         {
-            get { return _props[(int)FileData.PROBE]; }
+            get { return _props[FileData.PROBE]; }
         }
 
         /// <summary>access to the project name</summary>
         public string Project
         {
-            get { return _props[(int)FileData.PROJECT]; }
+            get { return _props[FileData.PROJECT]; }
         }
         /// <summary>access to the number of data readings</summary>
         public int Readings
@@ -545,7 +545,7 @@ namespace GK_604_IRA.View.Tables
         /// <summary>access to the data collection time</summary>
         public string Time
         {
-            get { return _props[(int)FileData.TIME]; }
+            get { return _props[FileData.TIME]; }
         }
 
         /// <summary>access to the data collection units</summary>
@@ -553,7 +553,7 @@ namespace GK_604_IRA.View.Tables
         {
             // "feet" or "meters" from INFO, or the lower-cased UNITS value when the readings line
             // carried one.
-            get { return _props[(int)FileData.INFO]; }
+            get { return _props[FileData.INFO]; }
         }
     }
 }

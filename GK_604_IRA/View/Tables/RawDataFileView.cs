@@ -211,32 +211,32 @@ namespace GK_604_IRA.View.Tables
             {
                 switch (i)
                 {
-                    case 1:
+                    case FileData.INFO:
                         txbUnits.Text = fd.Units;
                         _units = fd.Units;
                         break;
-                    case 2:
+                    case FileData.PROJECT:
                         txbProject.Text = fd.Project;
                         break;
-                    case 3:
+                    case FileData.HOLE:
                         txbHole.Text = fd.Hole;
                         break;
-                    case 4:
+                    case FileData.DATE:
                         txbDate.Text = fd.Date;
                         break;
-                    case 5:
+                    case FileData.TIME:
                         txbTime.Text = fd.Time;
                         break;
-                    case 6:
+                    case FileData.PROBE:
                         txbProbe.Text = fd.Probe;
                         break;
-                    case 7:
+                    case FileData.FILENAME:
                         fileName.Text = fd.Name;
                         break;
-                    case 8:
+                    case FileData.READINGS:
                         txbReadings.Text = fd.Readings.ToString();
                         break;
-                    case 9:
+                    case FileData.HEADER:
                         this._header = fd.Header;
                         break;
                     default:
