@@ -216,12 +216,11 @@ namespace GK_604D_LiveRdgs2.View
 
             string tempFile = "";
             string path = string.Format(@"{0}data\", _lvp.Hole.FullPath);
-            string[] allFoundFiles = null;
 
             Program.Log.Debug(string.Format("Data Folder: {0}", path));
             if (!Directory.Exists(path))
                 Directory.CreateDirectory(path);
-            allFoundFiles = Directory.GetFiles(path);
+            string[] allFoundFiles = Directory.GetFiles(path);
 
             // If several files contain "TempData", only the last one returned by GetFiles is kept;
             // any others are neither shown nor deleted here.
@@ -535,8 +534,7 @@ namespace GK_604D_LiveRdgs2.View
             // Layout is in scaled pad units; padY * 11 / 2 uses integer division, e.g. 5 * 11 / 2
             // = 27.
             lb1.Location = new Point(padX * 8, padY * 11 / 2);
-            Label lb1Ref = lb1;
-            _liveDataPane.Controls.Add(lb1Ref);
+            _liveDataPane.Controls.Add(lb1);
 
             labWidth = (int)g.MeasureString("Heading:", this.Font).Width + ScaleX(2);
             Label lb2 = new Label
@@ -545,10 +543,9 @@ namespace GK_604D_LiveRdgs2.View
                 TextAlign = ContentAlignment.MiddleLeft,
                 Width = labWidth,
                 Height = h,
-                Location = new Point(lb1Ref.Right - labWidth, lb1Ref.Bottom + padY * 4)
+                Location = new Point(lb1.Right - labWidth, lb1.Bottom + padY * 4)
             };
-            Label lb2Ref = lb2;
-            _liveDataPane.Controls.Add(lb2Ref);
+            _liveDataPane.Controls.Add(lb2);
 
             // The "B:" label is half as wide as "Level:" and right-aligned to it, unlike "A:",
             // which is sized for "Heading:" so it can later show that word.
@@ -558,10 +555,9 @@ namespace GK_604D_LiveRdgs2.View
                 TextAlign = ContentAlignment.MiddleLeft,
                 Width = lb1.Width / 2,
                 Height = h,
-                Location = new Point(lb1Ref.Right - lb1.Width / 2, lb2Ref.Bottom + padY * 4)
+                Location = new Point(lb1.Right - lb1.Width / 2, lb2.Bottom + padY * 4)
             };
-            Label lb3Ref = lb3;
-            _liveDataPane.Controls.Add(lb3Ref);
+            _liveDataPane.Controls.Add(lb3);
 
             txt = UnitType.GetName(_lvp.Hole.InputUnits);
             Label lb4 = new Label
@@ -572,8 +568,7 @@ namespace GK_604D_LiveRdgs2.View
                 Height = h
             };
             g.Dispose();
-            Label lb4Ref = lb4;
-            _liveDataPane.Controls.Add(lb4Ref);
+            _liveDataPane.Controls.Add(lb4);
 
             //-------------------------------------------------------
             int y = padY * 5;
@@ -591,20 +586,20 @@ namespace GK_604D_LiveRdgs2.View
                     TextAlign = HorizontalAlignment.Right,
                     BorderStyle = BorderStyle.None,
                     Size = new Size(_liveDataPane.ValueWidth, h),
-                    Location = new Point(lb1Ref.Right + padX, y)
+                    Location = new Point(lb1.Right + padX, y)
                 };
                 _liveDataPane.Controls.Add(txtBoxes[i]);
                 y += h + 3 * padY / 2;
             }
-            txtBoxes[0].Text = "";
-            txtBoxes[1].Text = "";
-            txtBoxes[2].Text = "";
+            txtBoxes[LEVEL].Text = "";
+            txtBoxes[A_VAL].Text = "";
+            txtBoxes[B_VAL].Text = "";
 
             //---------For reconfiguring axis B or level---------
-            txtBoxes[0].Tag = lb1Ref;
-            txtBoxes[1].Tag = lb2Ref;
-            txtBoxes[2].Tag = lb3Ref;
-            lb4Ref.Location = new Point(txtBoxes[0].Right + padX, lb1Ref.Top);
+            txtBoxes[LEVEL].Tag = lb1;
+            txtBoxes[A_VAL].Tag = lb2;
+            txtBoxes[B_VAL].Tag = lb3;
+            lb4.Location = new Point(txtBoxes[LEVEL].Right + padX, lb1.Top);
             //---------------------------------------------------
             if (_hiRes)
             {
@@ -622,7 +617,7 @@ namespace GK_604D_LiveRdgs2.View
             }
             _liveDataPane.Controls.Add(_upLevel);
             _liveDataPane.Controls.Add(_dwnLevel);
-            _upLevel.Location = new Point(lb4Ref.Right + 2 * padX, lb4Ref.Top - (_upLevel.Height - lb4Ref.Height / 2));
+            _upLevel.Location = new Point(lb4.Right + 2 * padX, lb4.Top - (_upLevel.Height - lb4.Height / 2));
             _dwnLevel.Location = new Point(_upLevel.Left, _upLevel.Bottom);
             //-----------------------------------------------------
             _stableIndicator.Size = new Size(ScaleX(32), ScaleY(32));
@@ -632,10 +627,10 @@ namespace GK_604D_LiveRdgs2.View
             _liveDataPane.Controls.Add(_stableIndicator);
             _liveDataPane.Controls.Add(_autoRecordPlay);
 
-            _stableIndicator.Location = new Point(2 * padX, lb3Ref.Top - ScaleY(12));
+            _stableIndicator.Location = new Point(2 * padX, lb3.Top - ScaleY(12));
             _stableIndicator.Visible = _lvp.StabilityCheck;
 
-            _butDataSet.Location = new Point(txtBoxes[2].Right + 9 * padX / 2, txtBoxes[2].Top - 3 * padY / 2);
+            _butDataSet.Location = new Point(txtBoxes[B_VAL].Right + 9 * padX / 2, txtBoxes[B_VAL].Top - 3 * padY / 2);
             _autoRecordPlay.Location = new Point(_butDataSet.Left - padX, _butDataSet.Top - (_autoRecordPlay.Height + 1));
             _autoRecordPlay.Click += new EventHandler(_autoRecordPlay_Click);
             _autoRecordPlay.Visible = false;
@@ -677,7 +672,7 @@ namespace GK_604D_LiveRdgs2.View
         private bool? SavingData()
         {
             Program.Log.Debug("In SavingData...");
-            bool? IsSimpleData = false;
+            bool? saved = false;
 
             string path = "";
             string fileName = "";
@@ -740,8 +735,7 @@ namespace GK_604D_LiveRdgs2.View
                         sfd.Folder = string.Format(@"{0}data\", _lvp.Hole.FullPath); ;
                         sfd.FileName = dfltFilename;
 
-                        bool exitLoop = sfd.ShowDialog() == System.Windows.Forms.DialogResult.OK;
-                        if (!exitLoop)
+                        if (sfd.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                         {
                             MessageBox.Show(string.Format("No file selected!\n\nData will be temporarily saved in:\n\n\"{0}\"", _lvp.TempFile),
                                 "Unspecified data file",
@@ -754,7 +748,7 @@ namespace GK_604D_LiveRdgs2.View
                         sfd.Dispose();
                     }
                     _lvp.SaveData(path, fileName, false);
-                    IsSimpleData = true;
+                    saved = true;
                     break;
                 case DialogResult.No:
                     Program.Log.Debug("No case");
@@ -762,18 +756,18 @@ namespace GK_604D_LiveRdgs2.View
                     Program.Log.Debug(msg);
                     MessageBox.Show(msg, "Saving temporary file",
                         MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
-                    IsSimpleData = false;
+                    saved = false;
                     break;
                 case DialogResult.Cancel:
                     Program.Log.Debug("Cancel case");
-                    IsSimpleData = null;
+                    saved = null;
                     break;
                 default:
                     Program.Log.Debug("Default case");
-                    IsSimpleData = null;
+                    saved = null;
                     break;
             }
-            return IsSimpleData;
+            return saved;
         }
         private delegate void SetPicCallback(PictureBox picBox, Image img);
         /// <summary>
@@ -1128,8 +1122,7 @@ namespace GK_604D_LiveRdgs2.View
             return;
         int intScanCode = keyBoardInfo.scanCode;
         int intVKCode = keyBoardInfo.vkCode;
-        int k = intVKCode;
-        switch (k)
+        switch (intVKCode)
         {
             case (int)Keys.Return:
                 _sysKeyPressed = false;
