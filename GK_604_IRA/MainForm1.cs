@@ -158,8 +158,7 @@ namespace GK_604_IRA
             this.Controls.Add(this._explorerTitle);
 
             //Load project explorer
-            Caltetix_Lib.Workspace.Configuration.ProbeLibConfig prbLib = null;
-            prbLib = Program.Instance.WorkspaceMgr.CurrentProbLib;
+            Caltetix_Lib.Workspace.Configuration.ProbeLibConfig prbLib = Program.Instance.WorkspaceMgr.CurrentProbLib;
             if (null == config)
             {
                 if (null != Program.Instance.SplashThread) Splash.CloseSplash();
@@ -490,9 +489,9 @@ namespace GK_604_IRA
         {
             string prbId = "";
 
-            ProbeLibConfig currProb = Program.Instance.WorkspaceMgr.CurrentProbLib;
+            ProbeLibConfig currProbLib = Program.Instance.WorkspaceMgr.CurrentProbLib;
 
-            ProbeSelectionDialog dlg = new ProbeSelectionDialog(currProb, msg);
+            ProbeSelectionDialog dlg = new ProbeSelectionDialog(currProbLib, msg);
             if (dlg.NumberOfProbes > 0)
             {
                 if (DialogResult.OK == dlg.ShowDialog()) prbId = dlg.SelectedProbe;
@@ -666,18 +665,18 @@ namespace GK_604_IRA
                 // remaining segment. Example: "\WS\P01\H07\" gives "\WS\P01\H07", then "\WS\P01",
                 // then "P01". GetProject is then expected to find that id; a null project would
                 // fail on FindHole.
-                string artifact = this.CurrentHole.FullPath.EndsWith(Path.DirectorySeparatorChar.ToString()) ?
+                string projId = this.CurrentHole.FullPath.EndsWith(Path.DirectorySeparatorChar.ToString()) ?
                                 this.CurrentHole.FullPath.Substring(0, this.CurrentHole.FullPath.Length - 1) :
                                 this.CurrentHole.FullPath;   //Dump trailing slash...
 
-                int lastSlash = artifact.LastIndexOf(Path.DirectorySeparatorChar);
-                artifact = artifact.Substring(0, lastSlash);
+                int lastSlash = projId.LastIndexOf(Path.DirectorySeparatorChar);
+                projId = projId.Substring(0, lastSlash);
 
-                lastSlash = artifact.LastIndexOf(Path.DirectorySeparatorChar);
-                artifact = artifact.Substring(lastSlash + 1);
-                Program.Log.Debug("Project ID: " + artifact);
+                lastSlash = projId.LastIndexOf(Path.DirectorySeparatorChar);
+                projId = projId.Substring(lastSlash + 1);
+                Program.Log.Debug("Project ID: " + projId);
 
-                ProjectConfig project = workspace.GetProject(artifact);
+                ProjectConfig project = workspace.GetProject(projId);
                 HoleConfig hole = project.FindHole(this.CurrentHole.Id);
 
                 this._projectExplorer.CurrentWorkspaceConfig = workspace;
@@ -853,12 +852,12 @@ namespace GK_604_IRA
                 AboutGK604 dlg = new AboutGK604();
                 string strVer = dlg.AssemblyVersion;
 
-                string strAppFilename = Program.Instance.AppExeFolder;
+                string strAppFolder = Program.Instance.AppExeFolder;
                 // The live-readings program takes, in order: probe file path, hole folder, config
                 // file and this program's version. Paths are quoted because they may contain
                 // spaces; the version is not quoted.
                 string args = String.Format("\"{0}\" \"{1}\" \"{2}\" {3}", strCmdArg, this._currentHole.FullPath, cfg, strVer);
-                System.Diagnostics.Process.Start(Path.Combine(strAppFilename, "SELSAVIO-604D_LiveRdgs2.exe"), args);
+                System.Diagnostics.Process.Start(Path.Combine(strAppFolder, "SELSAVIO-604D_LiveRdgs2.exe"), args);
                 // Set after launch so the next Activated event knows to reload state written by
                 // the other program.
                 this._inLiveReadings = true;
@@ -961,10 +960,10 @@ namespace GK_604_IRA
             //Let GK_Table import from XML and display results..
             var import = new ImportExport(WorkspaceManager.getInstance(), prjId, importFile);
 
-            HoleConfig ph = import.ImportHole();
+            HoleConfig hole = import.ImportHole();
 
 
-            if (null == ph)
+            if (null == hole)
             {
                 MessageBox.Show(import.ErrorMessage,
                     "Hole import problem",
@@ -977,7 +976,7 @@ namespace GK_604_IRA
                 // ErrorMessage is also shown on success, so it carries the import summary.
                 MessageBox.Show(import.ErrorMessage, "Hole import");
 
-                this._projectExplorer.RestoreTree(WorkspaceManager.getInstance().CurrentWorkspace, ph);
+                this._projectExplorer.RestoreTree(WorkspaceManager.getInstance().CurrentWorkspace, hole);
             }
         }
 
@@ -1331,8 +1330,8 @@ namespace GK_604_IRA
                 else
                 {
                     projId = this._currentHole.FullPath.Substring(0, this._currentHole.FullPath.Length - 1);
-                    string[] t = projId.Split(new char[] { '\\', '/' });
-                    projId = t[t.Length -2];
+                    string[] arrString = projId.Split(new char[] { '\\', '/' });
+                    projId = arrString[arrString.Length -2];
                 }
             }
             else //Just default to what's selected in explorer...

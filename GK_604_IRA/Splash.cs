@@ -16,7 +16,7 @@ namespace GK_604_IRA
 		/// <summary>
 		/// Pixel gap between label2 and label1.
 		/// </summary>
-		private const int N = 10;
+		private const int LabelGap = 10;
 
         private System.Windows.Forms.Timer _timer1;
         private System.Windows.Forms.MainMenu mainMenu1;
@@ -42,10 +42,10 @@ namespace GK_604_IRA
             GraphicUtils.SetImage(ref pictureBox1, (Bitmap)MyResources.GetImage("IMG_Caltetix_Logo"));
 	
 			label1.Left = ((this.Width - label1.Width) / 2);
-			label1.Top  = label2.Bottom + N;
+			label1.Top  = label2.Bottom + LabelGap;
 
 			_incrX = (float)(label1.Left + label1.Width) / 40;
-			_accum = -(float)(label1.Width);
+			_accum = -label1.Width;
 
 			_timer1 = new Timer();
 			_timer1.Interval = 250;

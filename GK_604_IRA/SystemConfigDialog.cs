@@ -209,12 +209,12 @@ namespace GK_604_IRA
 
 		void _stableIndication_TextChanged(object sender, EventArgs e)
 		{
-			bool isNone = _stableIndication.Text != "None";
+			bool hasIndication = _stableIndication.Text != "None";
 
 			_stableSound.Enabled = _unstableSound.Enabled = _stableIndication.Text == "Visual/Audible";
 
-			_stableFilter.Enabled = isNone;
-			_autoRecord.Enabled  = isNone;
+			_stableFilter.Enabled = hasIndication;
+			_autoRecord.Enabled  = hasIndication;
 		}
 
         new void menuCancel_Click(object sender, EventArgs e)

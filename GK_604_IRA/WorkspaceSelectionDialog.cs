@@ -167,7 +167,7 @@ namespace GK_604_IRA
                         + "\nPress \"Import\" to add the existing workspace to the current config."
                         + "\nPress \"Rename\" to choose another name for the new workspace."
                         + "\nPress \"Try Again\" to select another folder.";
-                    ShowOptionsDialog dlg = new ShowOptionsDialog(dispMessage, "Workspace exists!", options, 0, 0);
+                    ShowOptionsDialog dlg = new ShowOptionsDialog(dispMessage, "Workspace exists!", options, 0, (int)MessageBoxIcon.None);
                     DialogResult r = dlg.ShowDialog();
                     dlg.Dispose();
                     switch (r)

@@ -118,7 +118,7 @@ namespace GK_604_IRA.Configuration
 				this.Controls.Add(this.workspaceNameCB);
 				if("" != currentName)
 				{
-					workspaceNameCB.SelectedItem = (object)currentName;
+					workspaceNameCB.SelectedItem = currentName;
 				}
 				else
 				{
@@ -152,7 +152,7 @@ namespace GK_604_IRA.Configuration
 			}
 			else
 			{
-				this.workspaceNameCB.SelectedItem = (object)currentName;
+				this.workspaceNameCB.SelectedItem = currentName;
 				this.idField.Text = currentName;
 				this.line1.Visible = false;
 				this.line2.Text = "Select the probe library to switch to from the list of "
@@ -244,8 +244,7 @@ namespace GK_604_IRA.Configuration
 				else
 				{
 					string path = this.idField.Text;
-					ProbeLibConfig plc = null;
-					plc = ProbeLibConfig.createFromConfiguration(path);
+					ProbeLibConfig plc = ProbeLibConfig.createFromConfiguration(path);
 
 					if(null != plc)
 					{
@@ -266,7 +265,7 @@ namespace GK_604_IRA.Configuration
 									+ "\nPress \"Try Again\" to select another folder.";
 							
 								ShowOptionsDialog dlg = new ShowOptionsDialog(dispMessage,
-									"Probe library exists!", options, 0, 0);
+									"Probe library exists!", options, 0, (int)MessageBoxIcon.None);
 							
 								DialogResult r = dlg.ShowDialog();
 								dlg.Dispose();

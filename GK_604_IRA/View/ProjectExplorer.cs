@@ -72,8 +72,8 @@ namespace GK_604_IRA.View
             Name = "treeView1";
 
 
-            string x = WorkspaceManager.getInstance().Preferences.GetPreference("sortOrder", "Newest first");
-            if (x == "Newest first")
+            string sortPreference = WorkspaceManager.getInstance().Preferences.GetPreference("sortOrder", "Newest first");
+            if (sortPreference == "Newest first")
                 _sortOrder = 1;
             else
                 _sortOrder = -1;
@@ -169,18 +169,18 @@ namespace GK_604_IRA.View
 
         private string DeleteConfigElement()
         {
-            string owningConfigName = "";
+            string deletedConfigName = "";
             string deletedConfigId;
             BaseConfigObject bco = null;
             TreeNode parentNode = _currentNodeSelection.Parent;
 
             bco = (BaseConfigObject)_currentNodeSelection.Tag;
-            owningConfigName = bco.Name;
+            deletedConfigName = bco.Name;
             deletedConfigId = bco.Id;
 
             DialogResult result = MessageBox.Show("Are your sure that you want to delete " +
                 _currentlyDisplaying +
-                " element: " + owningConfigName + "?", "Delete Element", MessageBoxButtons.YesNo,
+                " element: " + deletedConfigName + "?", "Delete Element", MessageBoxButtons.YesNo,
                 MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2);
             switch (result)
             {
@@ -210,7 +210,7 @@ namespace GK_604_IRA.View
                                 // A workspace is parked under its own name; an earlier parked copy
                                 // with the same name is removed first because Directory.Move fails
                                 // when the destination already exists.
-                                destFolderName += owningConfigName;
+                                destFolderName += deletedConfigName;
                                 if (Directory.Exists(destFolderName))
                                     Directory.Delete(destFolderName, true);
                                 Directory.Move(sourceFolderName, destFolderName);
@@ -235,7 +235,7 @@ namespace GK_604_IRA.View
                             if (libResult == DialogResult.OK)
                             {
                                 Program.Instance.WorkspaceMgr.RemoveProbeLibrary((ProbeLibConfig)bco);
-                                destFolderName += owningConfigName;
+                                destFolderName += deletedConfigName;
                                 if (Directory.Exists(destFolderName))
                                     Directory.Delete(destFolderName, true);
                                 Directory.Move(sourceFolderName, destFolderName);
@@ -256,7 +256,7 @@ namespace GK_604_IRA.View
                                 // node no longer exists to be reselected.
                                 RestoreTree(wkConfig, (BaseConfigObject)parentNode.Tag);
                                 if (parentNode.Tag == null)
-                                    destFolderName += owningConfigName + "\\";
+                                    destFolderName += deletedConfigName + "\\";
                                 else
                                 {
                                     // Projects are parked as "Workspace!Project\" so that projects
@@ -264,7 +264,7 @@ namespace GK_604_IRA.View
                                     // each other; for example workspace "North" and project "P1"
                                     // give "temp$$$$\North!P1\".
                                     destFolderName += ((WorkspaceConfig)parentNode.Tag).Name +
-                                        "!" + owningConfigName + "\\";
+                                        "!" + deletedConfigName + "\\";
                                 }
                                 // update file system with deletions
                                 if (Directory.Exists(destFolderName))
@@ -285,11 +285,11 @@ namespace GK_604_IRA.View
                                 WorkspaceConfig wkConfig = Program.Instance.WorkspaceMgr.CurrentWorkspace;
                                 RestoreTree(wkConfig, (BaseConfigObject)parentNode.Tag);
                                 if (parentNode.Tag == null)
-                                    destFolderName += owningConfigName + "\\";
+                                    destFolderName += deletedConfigName + "\\";
                                 else
                                 {
                                     destFolderName += ((ProbeLibConfig)parentNode.Tag).Name +
-                                        "!" + owningConfigName + "\\";
+                                        "!" + deletedConfigName + "\\";
                                 }
                                 // update file system with deletions
                                 if (Directory.Exists(destFolderName))
@@ -310,10 +310,10 @@ namespace GK_604_IRA.View
                                 WorkspaceConfig wkConfig = Program.Instance.WorkspaceMgr.CurrentWorkspace;
                                 RestoreTree(wkConfig, (BaseConfigObject)parentNode.Tag);
                                 if (parentNode.Tag == null)
-                                    destFolderName += owningConfigName + "\\";
+                                    destFolderName += deletedConfigName + "\\";
                                 else
                                     destFolderName += ((WorkspaceConfig)parentNode.Parent.Tag).Name + "!" +
-                                        ((ProjectConfig)parentNode.Tag).Name + "!" + owningConfigName + "\\";
+                                        ((ProjectConfig)parentNode.Tag).Name + "!" + deletedConfigName + "\\";
                                 // update file system with deletions
                                 if (Directory.Exists(destFolderName))
                                     Directory.Delete(destFolderName, true);

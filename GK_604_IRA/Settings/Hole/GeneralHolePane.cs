@@ -142,7 +142,7 @@ namespace GK_604_IRA.Settings.Hole
 			// the running height is adjusted to keep the later rows below it. With a 20-pixel name
 			// box, the description becomes 40 and the total grows by 40 minus its old height.
 			_myPane.AccumulatedHite -= _descriptionField.Height;
-			_descriptionField.Height = (int)(_nameField.Height * 2);
+			_descriptionField.Height = _nameField.Height * 2;
 			_myPane.AccumulatedHite += _descriptionField.Height;
 
 			_myPane.AddPropertyDisplayRow("Probe name:", _probeName);
@@ -227,10 +227,10 @@ namespace GK_604_IRA.Settings.Hole
 			//Do nothing
 		}
 
-		public override void setErrorMessage(string blah)
+		public override void setErrorMessage(string message)
 		{
 			errorMessageLabel.Visible = true;
-			errorMessageLabel.Text = blah;
+			errorMessageLabel.Text = message;
 		}
 
 		public override void NextButtonClickAction()

@@ -97,8 +97,7 @@ namespace GK_604_IRA.Settings.Hole
                 foreach (var ctor in ctors)
                     if (ctor.GetParameters().Length == 2)
                     {
-                        var ret = ctor.Invoke(new object[] { this, _hole });
-                        _holePane = (DialogPane)ret;
+                        _holePane = (DialogPane)ctor.Invoke(new object[] { this, _hole });
                         _holePane.PreviousButtonClick += new PrevNextButtonClickEvent(_holePane_PreviousButtonClick);
                         _holePane.NextButtonClick += new PrevNextButtonClickEvent(_holePane_NextButtonClick);
                         _holePane.GotFocusEvent += new FocusChangedEvent(_holePane_GotFocusEvent);
@@ -121,10 +120,10 @@ namespace GK_604_IRA.Settings.Hole
                 }
                 else
                 {
-                    Control lostFocus = _holePane.ControlWithFocus();
-                    if (lostFocus != null)
+                    Control focused = _holePane.ControlWithFocus();
+                    if (focused != null)
                     {
-                        CalculatePaneShift(lostFocus, _holePane as Panel);
+                        CalculatePaneShift(focused, _holePane);
                         if (_paneShift > -1) _holePane.ShiftPane(_paneShift);
                     }
                 }
@@ -147,7 +146,7 @@ namespace GK_604_IRA.Settings.Hole
        
         void _holePane_GotFocusEvent(object sender, EventArgs e)
         {
-            CalculatePaneShift(sender as Control, _holePane as Panel);
+            CalculatePaneShift(sender as Control, _holePane);
             Keyboard.Enabled = true;
         }
 
@@ -176,7 +175,7 @@ namespace GK_604_IRA.Settings.Hole
         private Boolean SaveHole()
         {
             string probeModel = "";
-            string teslaVal = "";
+            string modelSuffix = "";
             // Pending edits from the pane are written to _hole before any check; edits the pane
             // refuses keep the dialog open.
             try
@@ -205,8 +204,8 @@ namespace GK_604_IRA.Settings.Hole
                 int idx = probeModel.IndexOf('-');
                 if (idx >= 0)
                 {
-                    teslaVal = probeModel.Substring(idx+1);
-                    if (teslaVal.ToUpper().Contains("M"))
+                    modelSuffix = probeModel.Substring(idx+1);
+                    if (modelSuffix.ToUpper().Contains("M"))
                     {
                         if (_hole.InputUnits == UnitType.UnitTypes.ENGLISH) 
                         {
@@ -215,7 +214,7 @@ namespace GK_604_IRA.Settings.Hole
                             return false;
                         }
                     }
-                    else if (teslaVal.ToUpper().Contains("E"))
+                    else if (modelSuffix.ToUpper().Contains("E"))
                     {
                         if (_hole.InputUnits == UnitType.UnitTypes.METRIC) 
                         {

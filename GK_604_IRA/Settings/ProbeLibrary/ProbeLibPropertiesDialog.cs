@@ -39,11 +39,11 @@ namespace GK_604_IRA.Settings.ProbeLibrary
             this.Text = "Add Probe Library";
         }
 
-        public ProbeLibPropertiesDialog(ProbeLibConfig wrkSpace, TreeNode parentNode)
+        public ProbeLibPropertiesDialog(ProbeLibConfig probeLib, TreeNode parentNode)
             : base(parentNode)
         {
             // A null config means add mode, and SaveProbeLib branches on it.
-            _probeLib = wrkSpace;
+            _probeLib = probeLib;
             this.Text = "Edit Probe Library";
             InitializeComponent();
             ControlBox = false;

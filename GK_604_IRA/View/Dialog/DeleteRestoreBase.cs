@@ -274,7 +274,7 @@ namespace GK_604_IRA.View.Dialog
             // 20 pixels at 96 DPI are reserved for the vertical scroll bar. Example with the
             // designer width of 234: wd = 214, so two columns get 160 and 53 (casts truncate), and
             // three columns get 53, 107 and 53.
-            int wd = (dataGridEx1).Width - ScaleX(20);  //subtract width of scroll bar
+            int wd = dataGridEx1.Width - ScaleX(20);  //subtract width of scroll bar
             // Widths are calculated only when none are given. Headers with a column count other
             // than 2 or 3 leave every width at 0.
             if (null == _wids || 0 == _wids.Length)  // 3 and 2 column case needs to be corrected for the widths passed
@@ -297,7 +297,7 @@ namespace GK_604_IRA.View.Dialog
             _deselectFile.Click += new System.EventHandler(deselectFile_Click);
             _cm.MenuItems.Add(_deselectFile);
 
-            (dataGridEx1).ContextMenu = _cm;
+            dataGridEx1.ContextMenu = _cm;
             // Resources are released on Closing rather than in Dispose.
             Closing += new System.ComponentModel.CancelEventHandler( DeleteRestoreBase_Closing);
             
@@ -618,8 +618,7 @@ namespace GK_604_IRA.View.Dialog
 
         private int RestoreDataFiles()
         {
-            int rct = 0;
-            return rct;
+            return 0;
         }
 
         private int RestoreHoles()
