@@ -684,9 +684,10 @@ namespace GK_604_IRA
                 WorkspaceManager.getInstance().CurrentWorkspace = workspace;
 
                 // The COM port is reread from Config.xml because the live-readings program
-                // receives that file as an argument and may have changed the port.
+                // receives that file as an argument and may have changed the port; the preferences
+                // that this program saves keep it too.
                 Preferences p = WorkspaceManager.GetPreferences(Program.ApplicationDataFolder, "Config.xml");
-                this._myCom = p.LastComPort;
+                this._myCom = WorkspaceManager.getInstance().Preferences.LastComPort = p.LastComPort;
                 Cursor.Current = Cursors.Default;
             }
         }

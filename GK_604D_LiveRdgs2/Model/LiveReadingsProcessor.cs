@@ -117,8 +117,9 @@ namespace GK_604D_LiveRdgs2.Model
 
         /// <summary>
         /// Connects to the module on the saved port, or on the one given in ReConnectDialog, which is
-        /// then saved, and starts the live readings. While connecting, "connecting.txt" lies in the
-        /// probe library folder. True when it failed (the caller closes).
+        /// then saved, and starts the live readings. True when it failed (the caller closes).
+        /// "connecting.txt" lies in the probe library folder from here until the connection fails or
+        /// Started is called: the IRA, brought to the front by a dialog closing meanwhile, waits.
         /// </summary>
         public bool ConnectProbe()
         {
@@ -128,8 +129,8 @@ namespace GK_604D_LiveRdgs2.Model
                 MessageBox.Show("No probe is assigned to hole " + Hole.Name + ".", "Problem connecting to probe");
                 return true;
             }
-            string marker = ProbeLibPath + "connecting.txt";
-            File.WriteAllText(marker, "");
+            File.WriteAllText(ProbeLibPath + "connecting.txt", "");
+            bool connected = false;
             try
             {
                 _rm.StartProbeConnection();
@@ -148,10 +149,11 @@ namespace GK_604D_LiveRdgs2.Model
                 // The IRA rereads the port from this file when it is back in front.
                 _prefs.LastComPort = _port;
                 WorkspaceManager.SavePreferences("", _configFile, _prefs);
+                connected = true;
             }
             finally
             {
-                File.Delete(marker);
+                if (!connected) Started();
             }
             _a = _rm.GageA;
             _b = _rm.GageB;
@@ -162,6 +164,12 @@ namespace GK_604D_LiveRdgs2.Model
             _poller.IsBackground = true;
             _poller.Start();
             return false;
+        }
+
+        /// <summary>The window is up: the IRA rereads what this session changed once it is back in front.</summary>
+        public void Started()
+        {
+            File.Delete(ProbeLibPath + "connecting.txt");
         }
 
         public void DisconnectProbe()
@@ -239,21 +247,28 @@ namespace GK_604D_LiveRdgs2.Model
         }
 
         /// <summary>
-        /// Writes the survey to path + fileName. The name gets ".gkn" and, for spiral and tiltmeter
-        /// probes, the "_Compass" / "_Tiltmeter" mark by which FileData tells the formats apart.
+        /// The name that a survey given fileName is written under: it gets ".gkn" and, for spiral and
+        /// tiltmeter probes, the "_Compass" / "_Tiltmeter" mark by which FileData tells the formats apart.
         /// </summary>
-        public void SaveData(string path, string fileName, bool flag)
+        public string SurveyFileName(string fileName)
         {
-            string mark = Probe.IsSpiral ? Compass : Probe.IsTiltmeter ? Tiltmeter : "";
             if (!fileName.EndsWith(".gkn", StringComparison.OrdinalIgnoreCase)) fileName += ".gkn";
-            if (fileName.IndexOf(mark, StringComparison.OrdinalIgnoreCase) < 0)
+            if (fileName.IndexOf(Mark, StringComparison.OrdinalIgnoreCase) < 0)
             {
                 // "Tiltmeter.gkn" becomes "<hole>_Tiltmeter.gkn", "x.gkn" becomes "x_Tiltmeter.gkn".
-                fileName = fileName.StartsWith(mark.Substring(1), StringComparison.OrdinalIgnoreCase) ?
-                    Hole.Name + "_" + fileName : fileName.Insert(fileName.Length - 4, mark);
+                fileName = fileName.StartsWith(Mark.Substring(1), StringComparison.OrdinalIgnoreCase) ?
+                    Hole.Name + "_" + fileName : fileName.Insert(fileName.Length - 4, Mark);
             }
-            Write(path + fileName, mark);
+            return fileName;
         }
+
+        /// <summary>Writes the survey to path + SurveyFileName(fileName).</summary>
+        public void SaveData(string path, string fileName, bool flag)
+        {
+            Write(path + SurveyFileName(fileName), Mark);
+        }
+
+        private string Mark { get { return Probe.IsSpiral ? Compass : Probe.IsTiltmeter ? Tiltmeter : ""; } }
 
         public void ChangeDataSet(int dataSet)
         {

@@ -155,6 +155,7 @@ namespace GK_604D_LiveRdgs2.View
             // LiveReadings_Closing always unsubscribes it.
             _lvp.AxesStabilityUpdateEvent += new UpdateAxesStabilityEvent(UpdateStabilityEvent);
             Activated += new EventHandler(LiveReadings_Activated);
+            Shown += new EventHandler(LiveReadings_Shown);
         }
         #endregion
 	
@@ -734,6 +735,7 @@ namespace GK_604D_LiveRdgs2.View
                         SaveFileDlgEx sfd = new SaveFileDlgEx();
                         sfd.Folder = string.Format(@"{0}data\", _lvp.Hole.FullPath); ;
                         sfd.FileName = dfltFilename;
+                        sfd.SavedName = _lvp.SurveyFileName;
 
                         if (sfd.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                         {
@@ -880,6 +882,10 @@ namespace GK_604D_LiveRdgs2.View
             MinimizeBox = false;
             MaximizeBox = false;
             WindowState = FormWindowState.Maximized;
+        }
+        private void LiveReadings_Shown(object sender, EventArgs e)
+        {
+            _lvp.Started();
         }
         private void LiveReadings_Closed(object sender, EventArgs e)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Windows.Forms;
 
@@ -16,7 +17,13 @@ namespace GK_Lib.Dialogs
         {
             _dialog.Filter = "Survey data (*.gkn)|*.gkn";
             _dialog.DefaultExt = "gkn";
+            // The replace question is asked about the name that the file is written under.
+            _dialog.OverwritePrompt = false;
+            _dialog.FileOk += AskBeforeReplacing;
         }
+
+        /// <summary>Gives the name that a chosen file name is written under.</summary>
+        public Converter<string, string> SavedName { get; set; }
 
         /// <summary>The folder, ending with a separator.</summary>
         public string Folder { get; set; }
@@ -35,6 +42,14 @@ namespace GK_Lib.Dialogs
                 FileName = Path.GetFileName(_dialog.FileName);
             }
             return result;
+        }
+
+        private void AskBeforeReplacing(object sender, CancelEventArgs e)
+        {
+            string name = SavedName(Path.GetFileName(_dialog.FileName));
+            e.Cancel = File.Exists(Path.Combine(Path.GetDirectoryName(_dialog.FileName), name))
+                && MessageBox.Show(name + " already exists.\nDo you want to replace it?", "Save As",
+                    MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) != DialogResult.Yes;
         }
 
         public void Dispose()

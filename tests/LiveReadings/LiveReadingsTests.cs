@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -98,6 +99,15 @@ namespace Tests.LiveReadings
             return _lrp;
         }
 
+        /// <summary>Starts the stand-in and opens the live-readings window (not shown yet).</summary>
+        private GK_604D_LiveRdgs2.View.LiveReadings Window()
+        {
+            StartDevice();
+            GK_604D_LiveRdgs2.View.LiveReadings form = new GK_604D_LiveRdgs2.View.LiveReadings(_probe, _hole.FullPath, _temp + "Config.xml", "9.9");
+            _lrp = Get<LiveReadingsProcessor>(form, "_lvp");
+            return form;
+        }
+
         private static void WaitFor(Func<bool> done)
         {
             for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(50);
@@ -136,8 +146,25 @@ namespace Tests.LiveReadings
             LiveReadingsProcessor lrp = Connect(_lib.FullPath + "???");
             Assert.Equal(_hole.ProbeID, lrp.Probe.Id);
             Assert.Equal(_lib.FullPath, lrp.ProbeLibPath);
-            Assert.False(File.Exists(_lib.FullPath + "connecting.txt"));
             Assert.InRange(int.Parse(lrp.GageA_Read), 1194, 1274);
+        }
+
+        [Fact]
+        public void Start_TheIraWaitsWhileConnectingUntilTheWindowIsShownOrTheConnectionFails()
+        {
+            Open(ProbeType.Inclinometer, "LastComPort=" + _temp + "none");
+            string marker = _lib.FullPath + "connecting.txt";
+            bool failed = false;
+            TestApp.Answering(() => failed = New(_probe).ConnectProbe(), Press("Cancel"));
+            Assert.True(failed);
+            Assert.False(File.Exists(marker));
+            Open(ProbeType.Inclinometer);
+            GK_604D_LiveRdgs2.View.LiveReadings form = Window();
+            Assert.True(File.Exists(marker));
+            form.Show();
+            Assert.False(File.Exists(marker));
+            Get<HookKeys>(form, "_hook").Stop();
+            form.Dispose();
         }
 
         [Fact]
@@ -169,9 +196,7 @@ namespace Tests.LiveReadings
         public void Exit_CancelAtTheSavePromptKeepsTheWindowConnectedWithKeysAndStability()
         {
             Open(ProbeType.Inclinometer);
-            StartDevice();
-            GK_604D_LiveRdgs2.View.LiveReadings form = new GK_604D_LiveRdgs2.View.LiveReadings(_probe, _hole.FullPath, _temp + "Config.xml", "9.9");
-            _lrp = Get<LiveReadingsProcessor>(form, "_lvp");
+            GK_604D_LiveRdgs2.View.LiveReadings form = Window();
             form.Show();
             _lrp.RecordData();
             Answering(() => form.Close(), Press("Cancel"));
@@ -306,6 +331,21 @@ namespace Tests.LiveReadings
         }
 
         [Fact]
+        public void SaveAs_AsksAboutTheFileThatTheChosenNameIsWrittenUnderBeforeReplacingIt()
+        {
+            Open(ProbeType.Tilt);
+            GK_604D_LiveRdgs2.View.LiveReadings form = Window();
+            _lrp.RecordData();
+            File.WriteAllText(_lrp.DataPath + "H1_Tiltmeter.gkn", "earlier survey");
+            // "Tiltmeter" as offered is written as "H1_Tiltmeter.gkn": No keeps it, and Cancel leaves the data in the temp file.
+            List<string> seen = TestApp.Answering(() => Call(form, "SavingData"), Press("Yes"), Press("Save"), Press("No"), Press("Cancel"), Press("OK"));
+            Assert.Contains("H1_Tiltmeter.gkn already exists.\nDo you want to replace it?", seen);
+            Assert.Equal("earlier survey", File.ReadAllText(_lrp.DataPath + "H1_Tiltmeter.gkn"));
+            Get<HookKeys>(form, "_hook").Stop();
+            form.Dispose();
+        }
+
+        [Fact]
         public void PreviousSurvey_TellsItsProbeAndLoadsIntoTheSurvey()
         {
             Open(ProbeType.Inclinometer);
@@ -385,6 +425,8 @@ namespace Tests.LiveReadings
             Assert.NotSame(before, _mgr.CurrentWorkspace);
             Assert.False(File.Exists(_lib.FullPath + "prblib.sav") || (bool)inLiveReadings.GetValue(form));
             Assert.Equal("/dev/ttyS7", typeof(MainForm1).GetField("_myCom", Any).GetValue(form));
+            // System Configuration > Save writes these preferences.
+            Assert.Equal("/dev/ttyS7", _mgr.Preferences.LastComPort);
             form.Dispose();
         }
     }
