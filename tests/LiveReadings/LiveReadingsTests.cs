@@ -114,31 +114,6 @@ namespace Tests.LiveReadings
             Assert.True(done());
         }
 
-        /// <summary>Runs run; while it waits in a modal form, each idle moment answers the top form with the next answer.</summary>
-        private static void Answering(Action run, params Action<Form>[] answers)
-        {
-            int next = 0;
-            EventHandler idle = (s, e) =>
-            {
-                Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
-                if (top != null && next < answers.Length) answers[next++](top);
-            };
-            Application.Idle += idle;
-            try
-            {
-                run();
-            }
-            finally
-            {
-                Application.Idle -= idle;
-            }
-        }
-
-        private static Action<Form> Menu(string text)
-        {
-            return f => f.Menu.MenuItems.Cast<MenuItem>().First(m => m.Text == text).PerformClick();
-        }
-
         [Fact]
         public void Start_WithoutAChosenProbeConnectsTheHolesProbeOnTheSavedPort()
         {
@@ -155,7 +130,7 @@ namespace Tests.LiveReadings
             Open(ProbeType.Inclinometer, "LastComPort=" + _temp + "none");
             string marker = _lib.FullPath + "connecting.txt";
             bool failed = false;
-            TestApp.Answering(() => failed = New(_probe).ConnectProbe(), Press("Cancel"));
+            Answering(() => failed = New(_probe).ConnectProbe(), Press("Cancel"));
             Assert.True(failed);
             Assert.False(File.Exists(marker));
             Open(ProbeType.Inclinometer);
@@ -174,7 +149,7 @@ namespace Tests.LiveReadings
             Answering(() => Connect(_probe), f =>
             {
                 f.Controls.OfType<TextBox>().First().Text = _temp + "rm";
-                Menu("Retry")(f);
+                Press("Retry")(f);
             });
             Assert.Equal(_temp + "rm", WorkspaceManager.GetPreferences(_temp, "Config.xml").LastComPort);
         }
@@ -287,17 +262,15 @@ namespace Tests.LiveReadings
         public void TempData_TheEnterThatAnswersItsPromptRecordsNothing()
         {
             Open(ProbeType.Inclinometer);
-            StartDevice();
             New(_probe).CreateTempFile();
             Message enter = Message.Create(IntPtr.Zero, 0x100, (IntPtr)Keys.Return, (IntPtr)(28 << 16 | 1));
             GK_604D_LiveRdgs2.View.LiveReadings form = null;
-            Answering(() => form = new GK_604D_LiveRdgs2.View.LiveReadings(_probe, _hole.FullPath, _temp + "Config.xml", "9.9"), f =>
+            Answering(() => form = Window(), f =>
             {
                 // The key reaches the program's hook while the prompt is up.
                 ((System.Collections.IList)typeof(Application).GetField("message_filters", Any).GetValue(null)).OfType<HookKeys>().Last().PreFilterMessage(ref enter);
                 Press("No")(f);
             }, Press("No"));
-            _lrp = Get<LiveReadingsProcessor>(form, "_lvp");
             Assert.False(_lrp.DataRecorded);
             Get<HookKeys>(form, "_hook").Stop();
             form.Dispose();
@@ -338,7 +311,7 @@ namespace Tests.LiveReadings
             _lrp.RecordData();
             File.WriteAllText(_lrp.DataPath + "H1_Tiltmeter.gkn", "earlier survey");
             // "Tiltmeter" as offered is written as "H1_Tiltmeter.gkn": No keeps it, and Cancel leaves the data in the temp file.
-            List<string> seen = TestApp.Answering(() => Call(form, "SavingData"), Press("Yes"), Press("Save"), Press("No"), Press("Cancel"), Press("OK"));
+            List<string> seen = Answering(() => Call(form, "SavingData"), Press("Yes"), Press("Save"), Press("No"), Press("Cancel"), Press("OK"));
             Assert.Contains("H1_Tiltmeter.gkn already exists.\nDo you want to replace it?", seen);
             Assert.Equal("earlier survey", File.ReadAllText(_lrp.DataPath + "H1_Tiltmeter.gkn"));
             Get<HookKeys>(form, "_hook").Stop();
@@ -373,9 +346,9 @@ namespace Tests.LiveReadings
             object rm = typeof(LiveReadingsProcessor).GetField("_rm", Any).GetValue(lrp);
             string reply = null;
             // The polling waits while the dialog is open, so the module's answer to the stop stays the last line.
-            Answering(() => lrp.CalibrateCompass(), Menu("Start"), f =>
+            Answering(() => lrp.CalibrateCompass(), Press("Start"), f =>
             {
-                Menu("Done")(f);
+                Press("Done")(f);
                 Thread.Sleep(200);
                 reply = ((GK_Lib.Connections.RemoteModuleConnection)rm).ProbeResponse;
             });
